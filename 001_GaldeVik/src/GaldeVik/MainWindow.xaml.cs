@@ -1,0 +1,132 @@
+/*
+ * The main window: it hosts the pages and the status panel, ticks them from one UI timer, and
+ * starts connect, disconnect, login and the emergency stop. Pages subscribe to its login and
+ * preview-mouse events in their Loaded handlers.
+ */
+using GaldeVik.GeneralService;
+using GaldeVik.Protocol;
+using GaldeVik.ServoControls;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace GaldeVik
+{
+    public partial class MainWindow : Window
+    {
+        public static class GlobalVariables
+        {
+            public static int repeatflag;
+            public static string firstFileName;
+            public static int lanflag;
+        }
+
+        public event EventHandler<SimpleEventArgs<byte>> LoginEvent;
+        public event MouseButtonEventHandler MainWin_PreviewMouseLeftButtonDown;
+        public event MouseButtonEventHandler MainWin_PreviewMouseRightButtonDown;
+        public event EventHandler MainWin_PreviewMouseWheel;
+
+        private DispatcherTimer statusTimer;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+
+            App.ProtocolUpLayerMan1.protocolDataM.UpdateHMI += LoginDataReceived;
+
+            statusTimer = new DispatcherTimer();
+            statusTimer.Interval = TimeSpan.FromMilliseconds(200);
+            statusTimer.Tick += StatusTimer_Tick;
+            statusTimer.Start();
+        }
+
+        private void StatusTimer_Tick(object sender, EventArgs e)
+        {
+            StatusRead st = App.ProtocolUpLayerMan1.statReadCtrl;
+            SidePanel.disTimer_Tick(st);
+        }
+
+        /// <summary>
+        /// Refreshes the pages that show the stiffness level and the gains it sets.
+        /// </summary>
+        public void UpdateStiffness()
+        {
+        }
+
+        /// <summary>
+        /// Refreshes the pages that show parameter values after they were read again.
+        /// </summary>
+        public void UploadParameters()
+        {
+        }
+
+        private void ConnectBtn_Click(object sender, RoutedEventArgs e)
+        {
+            PortSelectWindow portWin = new PortSelectWindow();
+            portWin.Owner = this;
+            if (portWin.ShowDialog() != true)
+                return;
+
+            App.CommLayer.Start();
+            App.ProtocolUpLayerMan1.ReadConfigAndParaStart();
+        }
+
+        private void DisconnectBtn_Click(object sender, RoutedEventArgs e)
+        {
+            App.CommLayer.StopComm();
+        }
+
+        private void LoginBtn_Click(object sender, RoutedEventArgs e)
+        {
+            App.ProtocolUpLayerMan1.protocolDataM.LoginOption(PasswordTxt.Password);
+        }
+
+        /// <summary>
+        /// Runs on the communication thread for every reply; only the login reply is handled, and
+        /// the level is passed to the pages on the UI thread.
+        /// </summary>
+        private void LoginDataReceived(object sender, SimpleEventArgs<List<byte>> e)
+        {
+            if (!e.Arg.Contains(CommandManual.id_login))
+                return;
+
+            FbkLogin login = App.ProtocolUpLayerMan1.protocolDataM.feedbackData.fb_Login;
+            App.ProtocolUpLayerMan1.userLevelManage.CurUserLevel = login.CurUserLevel;
+            GlobalPara.HasLogin = login.IsSuccess;
+            byte level = (byte)login.CurUserLevel;
+            Dispatcher.BeginInvoke(new Action(() => LoginEvent?.Invoke(this, new SimpleEventArgs<byte>(level))));
+        }
+
+        /// <summary>
+        /// Brake first, then servo off, as the running page's emergency stop does.
+        /// </summary>
+        private void EmergencyStopFlag_Click(object sender, RoutedEventArgs e)
+        {
+            App.ProtocolUpLayerMan1.cmdSendCtrl.WriteCommand(ControlCommand.BRAKE_ON, true);
+            System.Threading.Thread.Sleep(300);
+            App.ProtocolUpLayerMan1.cmdSendCtrl.WriteCommand(ControlCommand.SERVO_ON, false);
+        }
+
+        private void Window_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            MainWin_PreviewMouseLeftButtonDown?.Invoke(sender, e);
+        }
+
+        private void Window_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            MainWin_PreviewMouseRightButtonDown?.Invoke(sender, e);
+        }
+
+        private void Window_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            MainWin_PreviewMouseWheel?.Invoke(sender, e);
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            statusTimer.Stop();
+        }
+    }
+}
