@@ -46,6 +46,7 @@ namespace GaldeVik
         {
             StatusRead st = App.ProtocolUpLayerMan1.statReadCtrl;
             SidePanel.disTimer_Tick(st);
+            SidePanel.SetVersionInfo(App.CommLayer.IsConnect, App.ProtocolUpLayerMan1.paraCtrl.ServoVersion);
         }
 
         /// <summary>
@@ -122,11 +123,6 @@ namespace GaldeVik
         private void Window_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             MainWin_PreviewMouseWheel?.Invoke(sender, e);
-        }
-
-        private void Window_Closed(object sender, EventArgs e)
-        {
-            statusTimer.Stop();
         }
     }
 }
