@@ -105,7 +105,7 @@ namespace GaldeVik.ProjectForms
             // it can relabel NextBTN.
             Page curPage;
 
-            curPage = new ProjectNamePage();
+            curPage = prjnamepage;
             curPage.DataContext = prjCfg;
             pageList.Add(curPage);
 
@@ -284,6 +284,7 @@ namespace GaldeVik.ProjectForms
             {
                 return false;
             }
+            hasCreateNewDir = true;
 
             string prjPath = prjCfg.GetPrjPath();
             

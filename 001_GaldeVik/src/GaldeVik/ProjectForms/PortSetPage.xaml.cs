@@ -181,8 +181,8 @@ namespace GaldeVik.ProjectForms
                     return false;
 
                 ProjectConfig prjCfg = (ProjectConfig)this.DataContext;
-                // The link is started from ProjectConfig.ConnCfg; the node and port controls are
-                // not read here.
+                // The link is started from ProjectConfig.ConnCfg, which the node box and the port
+                // list are bound to.
                 App.CommLayer.Start(prjCfg.ConnCfg);
                 int waitReceiventime = 0;  //等待连接响应时间控制
                 // Polls up to 100 times with 1 ms sleeps on the UI thread, so the wait lasts at
