@@ -11,6 +11,14 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using GaldeVik.GainAdjust;
+using GaldeVik.PageEvent;
+using GaldeVik.ProjectForms;
+using GaldeVik.Properties;
+using GaldeVik.QuickSettingGuide;
+using System.Reflection;
+using System.Windows.Controls;
+using System.Windows.Navigation;
 
 namespace GaldeVik
 {
@@ -30,11 +38,34 @@ namespace GaldeVik
 
         private DispatcherTimer statusTimer;
 
+        // Gain adjust, tuning wizard and loop settings (with the quick setting guide)
+        private GainAdjustMainPage gainPage;
+        private ParasSettingTabCtrl tuneWizard;
+        private QuickGuid quickGuide;
+        private LoopCtrPage loopPage;
+
         public MainWindow()
         {
             InitializeComponent();
 
             App.ProtocolUpLayerMan1.protocolDataM.UpdateHMI += LoginDataReceived;
+
+            gainPage = new GainAdjustMainPage();
+            PageTabs.Items.Add(new TabItem { Header = "Gain adjust", Content = new Frame { Content = gainPage, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
+
+            tuneWizard = new ParasSettingTabCtrl();
+            tuneWizard.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
+            tuneWizard.SatrtBanEvent += TuneWizard_SatrtBanEvent;
+            tuneWizard.limitPage.SatrtRefreshEvent += TuneLimit_SatrtRefreshEvent;
+            tuneWizard.resultconfirmPage.startRefreshEvent += TuneResult_startRefreshEvent;
+            PageTabs.Items.Add(new TabItem { Header = "Tuning wizard", Content = new Frame { Content = tuneWizard, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
+
+            quickGuide = new QuickGuid();
+            quickGuide.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
+            loopPage = new LoopCtrPage();
+            loopPage.BindQuickGuide(quickGuide);
+            loopPage.BindStiffnessWindow(this);
+            PageTabs.Items.Add(new TabItem { Header = "Loop settings", Content = new Frame { Content = loopPage, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
 
             statusTimer = new DispatcherTimer();
             statusTimer.Interval = TimeSpan.FromMilliseconds(200);
@@ -47,6 +78,9 @@ namespace GaldeVik
             StatusRead st = App.ProtocolUpLayerMan1.statReadCtrl;
             SidePanel.disTimer_Tick(st);
             SidePanel.SetVersionInfo(App.CommLayer.IsConnect, App.ProtocolUpLayerMan1.paraCtrl.ServoVersion);
+
+            gainPage.TimerTick(st);
+            tuneWizard.TimerTick(st);
         }
 
         /// <summary>
@@ -54,6 +88,8 @@ namespace GaldeVik
         /// </summary>
         public void UpdateStiffness()
         {
+            gainPage.RefreashParaList();
+            tuneWizard.Refresh();
         }
 
         /// <summary>
@@ -61,6 +97,55 @@ namespace GaldeVik
         /// </summary>
         public void UploadParameters()
         {
+            gainPage.RefreashParaList();
+            tuneWizard.Refresh();
+            loopPage.refresh();
+        }
+
+        /// <summary>
+        /// The tuning wizard's Finish: the wizard goes back to its first step, where the next
+        /// tuning starts.
+        /// </summary>
+        private void TuneWizard_SatrtBanEvent(object sender, BanOtherPageActionEventArgs e)
+        {
+            tuneWizard.PageExternChange();
+        }
+
+        /// <summary>
+        /// The wizard's limit step wrote limits, run direction and speed to the drive.
+        /// </summary>
+        private void TuneLimit_SatrtRefreshEvent(object sender, WriteToRunRefreshActionEventArgs e)
+        {
+            UploadParameters();
+        }
+
+        /// <summary>
+        /// The wizard's result step read the parameters back from the drive.
+        /// </summary>
+        private void TuneResult_startRefreshEvent(object sender, TuneToRunActionEventArgs e)
+        {
+            UploadParameters();
+        }
+
+        /// <summary>
+        /// A finished wizard has loaded the new project's parameters, so the pages show them.
+        /// </summary>
+        private void NewProjectBtn_Click(object sender, RoutedEventArgs e)
+        {
+            NewProject newProject = new NewProject();
+            newProject.Owner = this;
+            if (newProject.ShowDialog() == true)
+                UploadParameters();
+        }
+
+        private void SoftwareInfoBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            SoftwareInfo info = new SoftwareInfo();
+            info.Owner = this;
+            info.SetSoftwareName(ResourceString.GaldeVik);
+            info.SetSoftwareVersion(assembly.GetName().Version.ToString(2), System.IO.File.GetLastWriteTime(assembly.Location).ToString("yyyyMMdd"));
+            info.ShowDialog();
         }
 
         private void ConnectBtn_Click(object sender, RoutedEventArgs e)
