@@ -9,11 +9,7 @@ using System.Windows.Controls;
 using OxyPlot;
 using OxyPlot.Series;
 using OxyPlot.Axes;
-using Modbus;
 using Modbus.Device;
-using Modbus.Data;
-using Modbus.Message;
-using Modbus.Utility;
 
 namespace ServoTool
 {

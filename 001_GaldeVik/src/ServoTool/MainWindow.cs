@@ -1,5 +1,4 @@
 using Modbus.Device;
-using Modbus.Serial;
 using Microsoft.Win32;
 using OxyPlot;
 using OxyPlot.Axes;

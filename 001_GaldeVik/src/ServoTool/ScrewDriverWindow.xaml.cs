@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Modbus.Device;
-using Modbus.IO;
 using OxyPlot;
 using OxyPlot.Series;
 using OxyPlot.Axes;
