@@ -1,0 +1,14 @@
+namespace ServoTool
+{
+    /// <summary>
+    /// How received bytes are shown (Utilities.BytesToText).
+    /// </summary>
+    public enum ReceiveMode
+    {
+        Text,
+        Hex,
+        Decimal,
+        Octal,
+        Binary
+    }
+}
