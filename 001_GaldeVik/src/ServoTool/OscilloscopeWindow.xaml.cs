@@ -213,8 +213,8 @@ namespace ServoTool
                 AxislineStyle = LineStyle.Solid,
                 Minimum = -1000,
                 Maximum = 1000,
-                MajorGridlineStyle = LineStyle.Hidden,
-                MinorGridlineStyle = LineStyle.Hidden,
+                MajorGridlineStyle = LineStyle.None,
+                MinorGridlineStyle = LineStyle.None,
                 AxisDistance = 60
             };
 
@@ -233,8 +233,8 @@ namespace ServoTool
                 AxislineStyle = LineStyle.Solid,
                 Minimum = -1000,
                 Maximum = 1000,
-                MajorGridlineStyle = LineStyle.Hidden,
-                MinorGridlineStyle = LineStyle.Hidden,
+                MajorGridlineStyle = LineStyle.None,
+                MinorGridlineStyle = LineStyle.None,
                 AxisDistance = 0
             };
 
@@ -253,8 +253,8 @@ namespace ServoTool
                 AxislineStyle = LineStyle.Solid,
                 Minimum = -1000,
                 Maximum = 1000,
-                MajorGridlineStyle = LineStyle.Hidden,
-                MinorGridlineStyle = LineStyle.Hidden,
+                MajorGridlineStyle = LineStyle.None,
+                MinorGridlineStyle = LineStyle.None,
                 AxisDistance = 60
             };
 
@@ -1420,7 +1420,7 @@ namespace ServoTool
             var btnPanel = new StackPanel
             {
                 Orientation = Orientation.Horizontal,
-                HorizontalAlignment = HorizontalAlignment.Right
+                HorizontalAlignment = System.Windows.HorizontalAlignment.Right
             };
             var okBtn = new Button { Content = "确定", Width = 65, Height = 28, Margin = new Thickness(0, 0, 6, 0) };
             var cancelBtn = new Button { Content = "取消", Width = 65, Height = 28 };
