@@ -293,7 +293,17 @@ namespace ServoTool
         /// </summary>
         private void openClosePortButton_Click(object sender, RoutedEventArgs e)
         {
-
+            if (this.serialPort.IsOpen)
+            {
+                ClosePortExternal();
+            }
+            else if (OpenPort())
+            {
+                ConnectionStatusText.Text = "● 已连接";
+                ConnectionStatusText.Foreground = new SolidColorBrush(Color.FromRgb(76, 175, 80));
+                commStatusText.Text = "通信: 就绪";
+                SyncPollingWithScrewWindow();
+            }
         }
         #endregion
 
@@ -410,6 +420,9 @@ namespace ServoTool
         /// </summary>
         private void PortsComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // An open port cannot be renamed, so a choice made while it is open is not taken.
+            if (PortsComboBox.SelectedItem != null && !this.serialPort.IsOpen)
+                this.serialPort.PortName = PortsComboBox.SelectedItem.ToString();
         }
 
 
@@ -419,6 +432,8 @@ namespace ServoTool
         /// </summary>
         private void FindPorts()
         {
+            PortsComboBox.ItemsSource = SerialPort.GetPortNames();
+            if (PortsComboBox.Items.Count > 0) PortsComboBox.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -751,8 +766,9 @@ namespace ServoTool
             ushort[] result2 = new ushort[2];
             if (e.Key == Key.Return)
             {
-                // If the text does not parse, 0 is stored and written as the control word.
-                short.TryParse(this.readwrite2TextBox.Text, out this.w_control_word);
+                // Parsed as hex to match the X4 display, as Send does. If the text does not parse,
+                // 0 is stored and written as the control word.
+                short.TryParse(this.readwrite2TextBox.Text, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out this.w_control_word);
                 try
                 {
                     // 通过 RTU 方式写入保持寄存器
