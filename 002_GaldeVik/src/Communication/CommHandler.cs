@@ -100,6 +100,11 @@ namespace GaldeVik.Communication
             set { isConnected = value; }
         }
 
+        /// <summary>
+        /// Node of the connection data this handler was made for.
+        /// </summary>
+        public byte NodeIndex { get; private set; }
+
         //constructor
         public CommHandler(ConnData connData, bool test) // create data buffer
         {
@@ -110,6 +115,7 @@ namespace GaldeVik.Communication
 
             packDataEvent = new PackageDataEvent(sendBuff);
             unpackDataEvent = new PackageDataEvent(rcvBuff);
+            NodeIndex = connData.NodeIndex;
         }
 
         //open com port or socket port

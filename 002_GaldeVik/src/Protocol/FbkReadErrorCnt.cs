@@ -37,12 +37,12 @@ namespace GaldeVik.Protocol
                 }
                 fucCode = data[0];
                 // The count is read as an unsigned word at bytes 3 and 4, and the codes are then
-                // read one byte each from byte 4. A frame too short for the count throws, the
+                // read one byte each from byte 5. A frame too short for the count throws, the
                 // catch returns false, and the codes read so far are kept.
                 errorCnt = BitConverter.ToUInt16(data,3);
                 for (int i = 0; i < errorCnt; i++)
                 {
-                    ErrorCode.Add(data[4 + i]);
+                    ErrorCode.Add(data[5 + i]);
                 }
                     return true;
             }

@@ -192,11 +192,11 @@ namespace GaldeVik.Protocol
                 {
                     break;
                 }
-                // An ID with the top bit set marks an error reply: byte 4 of the packet becomes
+                // An ID with the top bit set marks an error reply: the byte after that ID becomes
                 // the event's error code and parsing stops without raising UpdateHMI.
                 if ((cmdID & 0x80) > 0)
                 {
-                    packDataEvent.ErrorCommId = (ErrorComm)packDataEvent.Package[4];
+                    packDataEvent.ErrorCommId = (ErrorComm)packDataEvent.Package[curInd + 1];
                     return;
                 }
                 // Stops when fewer than three bytes of item head are left before the CRC.
@@ -394,8 +394,10 @@ namespace GaldeVik.Protocol
         {
             // Its EventHandler shape lets it be subscribed to an event such as
             // CommHandler.ResetComBuffer, so each new connection again starts with the version and
-            // CPU ID reads.
+            // CPU ID reads; the packets then carry the node of the connection being opened.
             firstRun = true;
+            if (sender is Communication.CommHandler)
+                SetNodeId(((Communication.CommHandler)sender).NodeIndex);
         }
 
         public void LoginOption(string password) {
@@ -569,6 +571,15 @@ namespace GaldeVik.Protocol
         public FbkReadVerion fb_ReadVerion = new FbkReadVerion();
         public FbkReadCPUId fb_ReadCpuId = new FbkReadCPUId();
         public FbkEditCom fb_EditCom = new FbkEditCom();
+
+        /// <summary>
+        /// Reply ids as the channel controller names them.
+        /// </summary>
+        public enum FbID : byte
+        {
+            READ_SIGNAL_INFORMATION = CommandManual.id_readSignalInfo,
+            READ_SIGNAL = CommandManual.id_readSignal,
+        }
     }
     /// <summary>
     /// Generic EventArgs carrying one value; UpdateHMI uses it to pass the list of item IDs.
@@ -592,7 +603,11 @@ namespace GaldeVik.Protocol
     /// <summary>
     /// Modes read by CommandAddExtra and set through SetCommandSendingMode.
     /// </summary>
-    public enum CMDSendingMode { Normal, ParameterOpt, SignalSample }
+    public enum CMDSendingMode { Normal, ParameterOpt, SignalSample,
+        // names the controllers use
+        INDEPENT = Normal, Ptclar_Normal = Normal, ONCE = Normal,
+        SCHEDULE = ParameterOpt, FAST = ParameterOpt,
+        Ptclar_ISampling = SignalSample, CONTINOUS = SignalSample }
 
     public enum ControlCommand
     {
@@ -608,11 +623,32 @@ namespace GaldeVik.Protocol
         PosRun,             // 定位运行
         NewPosRun,          // 立即定位
         IsWriteAll,         // 写命令是否只写一次变化项
-        BackAndForthStop    // 停止往复命令
+        BackAndForthStop,   // 停止往复命令
+        // names the pages use; the same bit where they mean the same command
+        P_ACTION_START = Forward, cmdVelCW = Forward,
+        N_ACTION_START = Backward, cmdVelCCW = Backward,
+        SERVO_ON = Enable,
+        REPEAT_RUN = BackAndForth,
+        ALARM_CLEAR = ResetError, ResetAlarmWaring = ResetError,
+        SELF_LEARNING = SelfLearning,
+        EMStop = Emergency,
+        IMMEDIATE_PAT = NewPosRun,
+        JOG_START = BackAndForthStop + 1,
+        STOPPING_I,
+        BRAKE_ON,
+        PROGRAM_EEPROM,
+        SVONStatus,
+        EnableOpenLoopStatus,
+        ClearPushOffSpeed,
+        HomePosCreate,
+        DecEnable_00_Force,
+        VelStop_01_Force,
+        ContinueClrAlm_03_Force,
+        BaseParaLoad_09_Force
     }
 
     /// <summary>
-    /// Codes taken from byte 4 of a reply whose item ID has its top bit set; any other byte value
+    /// Codes taken from the byte after an item ID with its top bit set; any other byte value
     /// casts to an unnamed member.
     /// </summary>
     public enum ErrorComm { None=0, ERR_INS=2, ERR_PC_ADDR=6 }

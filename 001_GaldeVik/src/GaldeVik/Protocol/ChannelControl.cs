@@ -9,7 +9,6 @@
  */
 using GaldeVik.GeneralService;
 using GaldeVik.Protocol.ChannelCtrl;
-using GaldeVik.ProtocolLayer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@
  * stores those two values and raises change notifications.
  */
 using GaldeVik.GeneralService;
-using GaldeVik.ProtocolLayer;
 using GaldeVik.ServoControls;
 using GaldeVik.Properties;
 using System;

@@ -12,14 +12,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows;
-using GaldeVik.Interface;
-using GaldeVik.Model;
 using GaldeVik.MenuTabControl;
 using GaldeVik.Protocol.ParaCtrl;
 using GaldeVik.ServoControls;
 using GaldeVik.ProtocolUpLayer.Protocol;
 using GaldeVik.GeneralService;
-using ResourceSource.i18n;
 
 
 
@@ -263,7 +260,7 @@ namespace GaldeVik.Protocol
         /// may update motorBrandInd. Only a successful full read fires the event and takes a new
         /// snapshot, so values from a partial read show up as edits.
         /// </summary>
-        public bool ReadMultiParameters(bool isAll, List<ParaDef> paras)
+        public bool ReadMultiParameters(bool isAll, List<ParaDef> paras = null)
         {
             bool flag = true;
             if (isAll)
@@ -311,7 +308,7 @@ namespace GaldeVik.Protocol
         /// any attempted write, even a failed one. A successful write snapshots the whole ParaList,
         /// so unsent edits to other parameters also stop counting as changes.
         /// </summary>
-        public bool WriteMultiParameters(bool isAll, List<ParaDef> paras)
+        public bool WriteMultiParameters(bool isAll, List<ParaDef> paras = null)
         {
             bool flag = true;
             if (isAll)

@@ -8,9 +8,7 @@ using System;
 using System.Collections.Generic;
 using GaldeVik.Protocol;
 using System.Threading;
-using GaldeVik.ProtocolUpLayer.Feedback;
 using GaldeVik.ProtocolUpLayer.Protocol;
-using static GaldeVik.ProtocolUpLayer.Protocol.ParaDict;
 namespace GaldeVik.Protocol
 {
     public class SelfLearningComCtrl

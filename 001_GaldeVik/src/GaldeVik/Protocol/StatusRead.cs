@@ -7,7 +7,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using GaldeVik.ProtocolUpLayer.Feedback;
 
 namespace GaldeVik.Protocol
 {

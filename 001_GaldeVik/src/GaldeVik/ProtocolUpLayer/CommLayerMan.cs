@@ -43,7 +43,7 @@ namespace GaldeVik.ProtocolUpLayer
                 if (communicator == null)
                     return false;
                 // Any status other than the enum's default value counts as connected.
-                return communicator.CommStatus != default(CommStatus);
+                return communicator.CommStatus != default(CommStat);
             }
         }
 
@@ -113,9 +113,9 @@ namespace GaldeVik.ProtocolUpLayer
                     commHandler = new SocketCommHandler(this.selectedConnItem);
                     break;
                 case ConnectType.USB:
-                    // USB and Default types throw before any communicator is created.
+                    // USB and Other types throw before any communicator is created.
                     throw new Exception("USB not implement");
-                case ConnectType.Default:
+                case ConnectType.Other:
                     throw new Exception("Communcation not implement");
             }
             communicator = new Communicator(commHandler);
