@@ -11,8 +11,11 @@ using GaldeVik.GeneralService;
 using GaldeVik.Protocol.ChannelCtrl;
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
+using System.Xml.Serialization;
 using System.Windows.Media;
 
 namespace GaldeVik.Protocol
@@ -282,6 +285,44 @@ namespace GaldeVik.Protocol
             App.ProtocolUpLayerMan1.SetCommandMode(CMDSendingMode.Ptclar_Normal);
             channelComCtrl.ClearSampleChannel();
 
+        }
+
+        /// <summary>
+        /// 保存采样数据: the file CurveLoadControl loads. Per switched-on channel a "PointPair" line
+        /// and its "x,y" points, a blank line, the XML of those channels, all gzip-compressed.
+        /// </summary>
+        public void SaveSampleDataCmd(string file)
+        {
+            List<Channels> onChannels = new List<Channels>();
+            using (MemoryStream text = new MemoryStream())
+            {
+                using (StreamWriter writer = new StreamWriter(text, new UTF8Encoding(false), 4096, true))
+                {
+                    int dataInd = 0;
+                    for (int i = 0; i < channelArray.Length; i++)
+                    {
+                        if (!channelArray[i].switchOn)
+                            continue;
+                        onChannels.Add(channelArray[i]);
+                        writer.WriteLine("PointPair");
+                        if (dataInd < channelComCtrl.sampleData.Count)
+                        {
+                            ZedGraph.RollingPointPairList points = channelComCtrl.sampleData[dataInd];
+                            for (int j = 0; j < points.Count; j++)
+                                writer.WriteLine(points[j].X.ToString() + "," + points[j].Y.ToString());
+                        }
+                        dataInd++;
+                    }
+                    writer.WriteLine();
+                    writer.Flush();
+                    new XmlSerializer(typeof(List<Channels>)).Serialize(writer, onChannels);
+                }
+                using (FileStream outFile = new FileStream(file, FileMode.Create, FileAccess.Write))
+                using (GZipStream zip = new GZipStream(outFile, CompressionMode.Compress))
+                {
+                    text.WriteTo(zip);
+                }
+            }
         }
 
         public void ChannelDataReceived(object sender, SimpleEventArgs<List<byte>> e)

@@ -192,8 +192,8 @@ namespace GaldeVik.Protocol.ParaCtrl
             readDone = 0;
             tempPara = para;
             m_MotorTypeIndex = motorInd;
-            ReadSinglePara(para.ParaIndex.paraInd);
             m_ConnectEvent.Reset();
+            ReadSinglePara(para.ParaIndex.paraInd);
             // On timeout the method returns false, and ParaValue keeps its previous text.
             var ret = m_ConnectEvent.WaitOne(WaitEventTime);
             if (ret)
@@ -331,9 +331,9 @@ namespace GaldeVik.Protocol.ParaCtrl
             int paraValue = para.GetParaIntValue();
 
 
+            m_ConnectEvent.Reset();
             WriteSinglePara(para.ParaIndex.paraInd, paraValue);
 
-            m_ConnectEvent.Reset();
 
             var ret = m_ConnectEvent.WaitOne(WaitEventTime);
 
@@ -368,9 +368,9 @@ namespace GaldeVik.Protocol.ParaCtrl
                 switch (procStat)
                 {
                     case ParaProcStatus.ReadParaCnt:  // parameter count.
+                        ret = m_ConnectEvent.Reset();
                         ReadParaCount();
 
-                        ret = m_ConnectEvent.Reset();
 
                         breturn = m_ConnectEvent.WaitOne(WaitEventTime);
 
@@ -391,13 +391,13 @@ namespace GaldeVik.Protocol.ParaCtrl
 
                     case ParaProcStatus.ReadParaInfo: // parameter information
                         // Returns false only when curParaIndex has reached paraCount.
+                        m_ConnectEvent.Reset();
                         if (!ReadParaInfomation(curParaIndex))
                         {
                             readDone = -1;
                         }
                         else
                         {
-                            m_ConnectEvent.Reset();
                             breturn = m_ConnectEvent.WaitOne(WaitEventTime);
                             if (breturn)
                             {
@@ -449,12 +449,12 @@ namespace GaldeVik.Protocol.ParaCtrl
                         // 0x1001's comments were read.
                         for (; readCommentIndex < RWParaList[curParaIndex].subCommentMode; readCommentIndex++)
                         {
+                            m_ConnectEvent.Reset();
                             if (!ReadComment((ushort)curParaIndex, readCommentIndex))
                             {
                                 readDone = -1;
                                 break;
                             }
-                            m_ConnectEvent.Reset();
                             breturn = m_ConnectEvent.WaitOne(WaitEventTime);
                             
                             // A timeout abandons the remaining tables; breturn stays false, so the
@@ -500,9 +500,9 @@ namespace GaldeVik.Protocol.ParaCtrl
             {
                 bool ret = false;
                 // A null index list makes ReadMultiPara request RWParaList.Count values.
+                m_ConnectEvent.Reset();
                 ReadMultiPara(null);
                 
-                m_ConnectEvent.Reset();
                 ret = m_ConnectEvent.WaitOne(WaitEventTime);
                 if (ret)
                 {
@@ -587,8 +587,8 @@ namespace GaldeVik.Protocol.ParaCtrl
                     valList.Add(paraValue);
                 }
 
-                WriteMultiPara(indList, valList);
                 m_ConnectEvent.Reset();
+                WriteMultiPara(indList, valList);
                 ret = m_ConnectEvent.WaitOne(WaitEventTime);
                 if (ret)
                 {
@@ -628,7 +628,6 @@ namespace GaldeVik.Protocol.ParaCtrl
                 WriteSinglePara(para.ParaIndex.paraInd, paraValue);
 
 
-                m_ConnectEvent.Reset();
                 ret = m_ConnectEvent.WaitOne(WaitEventTime);
                 if (ret)
                 {
@@ -706,6 +705,9 @@ namespace GaldeVik.Protocol.ParaCtrl
                     case (byte)EProtCmdTypeHeader.ReadVersion:
                         found = true;
                         break;
+                    case (byte)EProtCmdTypeHeader.WriteSinglePara:
+                        found = true;
+                        break;
                     case (byte)EProtCmdTypeHeader.WriteMultiPara:
                         if (WriteMultiParaBack())
                             found = true;
@@ -744,8 +746,8 @@ namespace GaldeVik.Protocol.ParaCtrl
         {
             // Queues the save command and waits; after a first timeout it waits up to three more
             // times, so a reply is awaited for up to 20 seconds in total.
-            prtCMD.Add(prtCMD.cmdSavePara);
             m_ConnectEvent.Reset();
+            prtCMD.Add(prtCMD.cmdSavePara);
             var ret = m_ConnectEvent.WaitOne(WaitEventTime);
             int retryTimes = 0;
             // The loop ends as soon as a wait succeeds, because ret is then true.
@@ -838,8 +840,8 @@ namespace GaldeVik.Protocol.ParaCtrl
         {
             // Because ParaDataReceived sets the event only for a successful reset reply, true
             // means such a reply arrived within five seconds.
-            prtCMD.Add(prtCMD.cmdParaReset);
             m_ConnectEvent.Reset();
+            prtCMD.Add(prtCMD.cmdParaReset);
             var ret = m_ConnectEvent.WaitOne(WaitEventTime);
             if (ret)
             {
@@ -1146,6 +1148,52 @@ namespace GaldeVik.Protocol.ParaCtrl
     //single parameter
     public class ParaDef
     {
+        /// <summary>
+        /// Numbers of the parameters ParaControl keeps shortcuts to (see ProtocolParaIndex).
+        /// </summary>
+        public enum PARANDEXT : ushort
+        {
+            ParaMotorBrand = ProtocolParaIndex.MotorBrandEEPInd,
+            ParaMotorType = ProtocolParaIndex.MotorTypeIDEEPInd,
+            ParaRP = ProtocolParaIndex.MotorRPIndex,
+            ParaRC = ProtocolParaIndex.MotorRCIndex,
+            ParaMotorStaticCurr = ProtocolParaIndex.MotorStaticCurrIndex,
+            ParaRSpeed = ProtocolParaIndex.MotorRSpeedIndex,
+            ParaMaxSpeed = ProtocolParaIndex.MotorMaxSpeedIndex,
+            ParaMotorPolepairs = ProtocolParaIndex.MotorPolePairsIndex,
+            ParaTn = ProtocolParaIndex.MotorTnIndex,
+            ParaResistorS = ProtocolParaIndex.MotorResistorSInd,
+            ParaMotorLD = ProtocolParaIndex.MotorDIIndex,
+            ParaMotorLQ = ProtocolParaIndex.MotorQIIndex,
+            ParaMotorInertia = ProtocolParaIndex.MotorInertiaIndex,
+            ParaMotorKe = ProtocolParaIndex.MotorKeIndex,
+            ParaMotorDir = ProtocolParaIndex.MotorDir,
+            ParaBrakeODelay = ProtocolParaIndex.BreakOpenDelayIndex,
+            ParaBrakeNDelay = ProtocolParaIndex.BreakLockDelayIndex,
+            ParaBreakTiming = ProtocolParaIndex.BreakTimeingIndex,
+            ParaStiff = ProtocolParaIndex.StiffnessIndex,
+            ParaPosKp = ProtocolParaIndex.PosKp,
+            ParaVelKp = ProtocolParaIndex.VelKp,
+            ParaVelti = ProtocolParaIndex.VelTi,
+            ParaInposDesV = ProtocolParaIndex.PosVelocityIndex,
+            ParaInposDesA = ProtocolParaIndex.PosAccIndex,
+            ParaInposDesDec = ProtocolParaIndex.PosDecIndex,
+            ParaInspType = ProtocolParaIndex.VelTypeIndex,
+            ParaInspDesA = ProtocolParaIndex.VelAccIndex,
+            ParaInspDesDec = ProtocolParaIndex.VelDecIndex,
+            ParaFaultSel = ProtocolParaIndex.FaultSaveSel,
+            ParaFaultCode = ProtocolParaIndex.FaultCode,
+            ParaFaultTime = ProtocolParaIndex.FaultTime,
+            ParaNodeId = ProtocolParaIndex.NodeIndexIndex,
+            ParaCMDChannelIndex = ProtocolParaIndex.CmdChannelIndex,
+            ParaServorVer = ProtocolParaIndex.VersionSoftW,
+            ParaToreTime = ProtocolParaIndex.TorTime,
+            ParaRationInertias = ProtocolParaIndex.InertiaRatio,
+            ParaGravitycompensation = ProtocolParaIndex.GravityCompensation,
+            ParaComp = ProtocolParaIndex.ViscosityCompensation,
+            ParaStep = ProtocolParaIndex.ModeParaIndex,
+        }
+
         /// <summary>
         /// Cleared when a definition is read from the drive and copied by the copy constructor.
         /// </summary>
