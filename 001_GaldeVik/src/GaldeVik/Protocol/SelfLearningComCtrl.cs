@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using GaldeVik.Protocol;
 using System.Threading;
-using GaldeVik.ProtocolUpLayer.Protocol;
 namespace GaldeVik.Protocol
 {
     public class SelfLearningComCtrl
