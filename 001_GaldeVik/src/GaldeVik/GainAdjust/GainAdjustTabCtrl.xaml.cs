@@ -24,7 +24,6 @@ using GaldeVik.ServoControls;
 using GaldeVik.Miscellaneous;
 using GaldeVik.QuickSettingGuide;
 using GaldeVik.MenuTabFrame;
-using Xceed.Wpf.AvalonDock.Controls;
 using System.Windows.Input;
 using GaldeVik.Properties;
 

@@ -16,7 +16,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using log4net;
-using Xceed.Wpf.AvalonDock.Controls;
 using GaldeVik.Protocol;
 using GaldeVik.MenuTabFrame;
 using GaldeVik.MenuTabControl;
