@@ -27,7 +27,6 @@ using GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.Protocol.ParaCtrl;
 using GaldeVik.Properties;
 using GaldeVik.PageEvent;
-using ParaCtrl = GaldeVik.Protocol.ParaCtrl;
 
 namespace GaldeVik.MenuTabControl
 {
