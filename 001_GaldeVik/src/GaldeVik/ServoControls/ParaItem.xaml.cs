@@ -57,6 +57,56 @@ namespace GaldeVik.ServoControls
             InitializeComponent(); 
         }
 
+        /// <summary>
+        /// The row settings the Run page's markup gives this row as it gives its ParaItemSimple
+        /// rows. AllowUserInput (true unless set) lets the user edit the value; while the mouse is
+        /// over the row, its background and border take MouseOverBackColor and
+        /// MouseOverBorderColor. ParaItem has no set button and no rounded border of its own, so
+        /// EnableSetButton and CornerRadius only hold what the markup sets.
+        /// </summary>
+        public static readonly DependencyProperty AllowUserInputProperty =
+            DependencyProperty.Register("AllowUserInput", typeof(bool), typeof(ParaItem), new PropertyMetadata(true, OnAllowUserInputChanged));
+        public static readonly DependencyProperty EnableSetButtonProperty =
+            DependencyProperty.Register("EnableSetButton", typeof(bool), typeof(ParaItem), new PropertyMetadata(false));
+        public static readonly DependencyProperty CornerRadiusProperty =
+            DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(ParaItem), new PropertyMetadata(new CornerRadius(0)));
+        public static readonly DependencyProperty MouseOverBackColorProperty =
+            DependencyProperty.Register("MouseOverBackColor", typeof(Brush), typeof(ParaItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty MouseOverBorderColorProperty =
+            DependencyProperty.Register("MouseOverBorderColor", typeof(Brush), typeof(ParaItem), new PropertyMetadata(null));
+
+        public bool AllowUserInput { get { return (bool)GetValue(AllowUserInputProperty); } set { SetValue(AllowUserInputProperty, value); } }
+        public bool EnableSetButton { get { return (bool)GetValue(EnableSetButtonProperty); } set { SetValue(EnableSetButtonProperty, value); } }
+        public CornerRadius CornerRadius { get { return (CornerRadius)GetValue(CornerRadiusProperty); } set { SetValue(CornerRadiusProperty, value); } }
+        public Brush MouseOverBackColor { get { return (Brush)GetValue(MouseOverBackColorProperty); } set { SetValue(MouseOverBackColorProperty, value); } }
+        public Brush MouseOverBorderColor { get { return (Brush)GetValue(MouseOverBorderColorProperty); } set { SetValue(MouseOverBorderColorProperty, value); } }
+
+        private Brush backBeforeMouseOver;
+        private Brush borderBeforeMouseOver;
+
+        private static void OnAllowUserInputChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParaItem item = (ParaItem)d;
+            item.tbValue.IsReadOnly = !(bool)e.NewValue;
+            item.cbValue.IsEnabled = (bool)e.NewValue;
+        }
+
+        protected override void OnMouseEnter(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnMouseEnter(e);
+            backBeforeMouseOver = this.Background;
+            borderBeforeMouseOver = this.BorderBrush;
+            if (MouseOverBackColor != null) this.Background = MouseOverBackColor;
+            if (MouseOverBorderColor != null) this.BorderBrush = MouseOverBorderColor;
+        }
+
+        protected override void OnMouseLeave(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            if (MouseOverBackColor != null) this.Background = backBeforeMouseOver;
+            if (MouseOverBorderColor != null) this.BorderBrush = borderBeforeMouseOver;
+        }
+
         public void SetCommentInd(ushort ind)
         {
             this.commentInd = ind;
