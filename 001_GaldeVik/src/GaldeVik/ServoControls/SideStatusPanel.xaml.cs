@@ -6,7 +6,6 @@
  * calls must come on the UI thread. SetVersionInfo and SetVersionVisible show or hide the version
  * line apart from the readings.
  */
-using GaldeVik.ControlUlities;
 using GaldeVik.GeneralService;
 using GaldeVik.Protocol;
 using log4net;

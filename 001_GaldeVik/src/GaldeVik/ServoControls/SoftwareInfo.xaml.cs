@@ -5,8 +5,6 @@
  * wrapped, so a failure shows an error dialog instead of throwing.
  */
 using GaldeVik.GeneralService;
-using GaldeVik.ResourceOperation;
-using GaldeVik.ViewModels;
 using System;
 using System.Text;
 using System.Windows;

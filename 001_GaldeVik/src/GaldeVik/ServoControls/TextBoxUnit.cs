@@ -6,8 +6,6 @@
  * focus is pulled back into the box.
  */
 using GaldeVik.GeneralService;
-using GaldeVik.ResourceOperation;
-using GaldeVik.Views;
 using System;
 using System.Windows;
 using System.Windows.Controls;
