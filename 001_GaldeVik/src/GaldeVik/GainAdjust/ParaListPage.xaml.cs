@@ -25,7 +25,7 @@ using GaldeVik.MenuTabFrame;
 using GaldeVik.MenuTabControl;
 using GaldeVik.Dialogs;
 using GaldeVik.ServoHost;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 
 namespace GaldeVik.GainAdjust
 {

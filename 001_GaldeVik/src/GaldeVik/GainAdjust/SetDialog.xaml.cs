@@ -9,7 +9,7 @@
  */
 using GaldeVik.Dialog;
 using GaldeVik.GeneralService;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.MenuTabControl;
 using GaldeVik.PageEvent;
 using GaldeVik.Properties;

@@ -14,7 +14,7 @@ using GaldeVik.MenuTabFrame;
 using GaldeVik.GeneralService;
 using GaldeVik.Properties;
 using GaldeVik.ServoControls;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 
 namespace GaldeVik.MenuTabControl
 {

@@ -23,7 +23,7 @@ using System.Collections.Generic;
 using GaldeVik.GeneralService;
 using GaldeVik.Protocol;
 using GaldeVik.ServoControls;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.Protocol.ParaCtrl;
 using GaldeVik.Properties;
 using GaldeVik.PageEvent;

@@ -9,7 +9,7 @@
  * from the drive.
  */
 using GaldeVik.GeneralService;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.Protocol;
 using GaldeVik.ServoControls;
 using System;

@@ -13,7 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using GaldeVik.Protocol;
 
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using System.Diagnostics;
 
 namespace GaldeVik.QuickSettingGuide

@@ -17,7 +17,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using GaldeVik.GeneralService;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.ServoControls;
 using GaldeVik.Properties;
 using GaldeVik.Protocol.ParaCtrl;

@@ -12,7 +12,7 @@ using System.Windows.Controls;
 using System.Windows;
 using System;
 using GaldeVik.Protocol.ParaCtrl;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.ServoControls;
 using GaldeVik.GeneralService;
 using System.Windows.Input;

@@ -13,7 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using GaldeVik.Communication;
-using GaldeVik.GeneralService.UserConfiguration;
+using static GaldeVik.GeneralService.UserConfiguration;
 using GaldeVik.Properties;
 using GaldeVik.Properties.CommonDefinition;
 using GaldeVik.Protocol.ParaCtrl;

@@ -15,7 +15,7 @@ using System.Threading;
 using System.Timers;
 using System.Collections.ObjectModel;
 using GaldeVik.ServoControls;
-using GaldeVik.MainWindow;
+using static GaldeVik.MainWindow;
 using GaldeVik.GeneralService;
 
 namespace GaldeVik.Protocol.ErrorCtrl

@@ -5,7 +5,7 @@
  * empties every category before a reload, and AddParaToList then files each parameter and stamps
  * it with the category description.
  */
-using GaldeVik.GeneralService.ConfigurationProcess;
+using GaldeVik.GeneralService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

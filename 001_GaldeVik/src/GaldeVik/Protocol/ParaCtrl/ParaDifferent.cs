@@ -4,7 +4,7 @@
  * single-parameter constructor puts the default value beside the current value.
  */
 using GaldeVik.GeneralService;
-using GaldeVik.MainWindow;
+using static GaldeVik.MainWindow;
 
 namespace GaldeVik.Protocol.ParaCtrl
 {

@@ -8,8 +8,8 @@
  * chosen by the software language.
  */
 using GaldeVik.GeneralService;
-using GaldeVik.GeneralService.ConfigurationProcess;
-using GaldeVik.MainWindow;
+using static GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.MainWindow;
 using GaldeVik.ServoControls;
 using System;
 using System.Collections.Generic;
