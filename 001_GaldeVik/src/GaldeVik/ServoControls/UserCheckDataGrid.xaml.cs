@@ -204,6 +204,9 @@ namespace GaldeVik.ServoControls
         public UserCheckDataGrid()
         {
             InitializeComponent();
+            // Rows are grouped by their parameter group; the grid keeps this across every
+            // ItemsSource the page binds, and each group shows in the "exp" expander.
+            dgData.Items.GroupDescriptions.Add(new PropertyGroupDescription("GroupCatogary"));
             // Every new instance reads the description file here because the field starts as null.
             // A read failure shows an error dialog during construction and leaves an empty list.
             if (paraDiscriptionList == null)
