@@ -149,12 +149,20 @@ namespace GaldeVik.MenuTabControl
         private bool ServoParaRead()
         {
             // Without a connection it shows an error and returns false, so no comparison runs;
-            // otherwise GetServoPara fills servoParaCollection and its result is returned.
+            // otherwise servoParaCollection gets one copy of each ParaList entry, GetServoPara
+            // reads the drive's values into those copies and its result is returned.
             if (!App.CommLayer.IsConnect)
             {
                 string noConnect = (string)this.FindResource("ParameterList_NotConnect");
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Error, noConnect, EDialogTheme.ERROR);
                 return false;
+            }
+            if (servoParaCollection.Count == 0)
+            {
+                foreach (Protocol.ParaCtrl.ParaDef para in paraControlTmp.ParaList)
+                {
+                    servoParaCollection.Add(new Protocol.ParaCtrl.ParaDef(para));
+                }
             }
             return paraControlTmp.GetServoPara(servoParaCollection);
         }
