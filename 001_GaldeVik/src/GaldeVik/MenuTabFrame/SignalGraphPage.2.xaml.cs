@@ -13,7 +13,6 @@ using GaldeVik.MenuTabControl;
 using GaldeVik.GeneralService;
 using GaldeVik.Properties;
 using GaldeVik.ServoControls;
-using GaldeVik.Log;
 
 
 namespace GaldeVik.MenuTabFrame

@@ -29,6 +29,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ZedGraph;
+using Complex = System.Numerics.Complex;
 
 namespace GaldeVik.MenuTabFrame
 {
@@ -804,6 +805,16 @@ namespace GaldeVik.MenuTabFrame
 			{
 				Log4NetWrapper.Instance.LogInfo("SignalGraphPage", "CursorMoved()", e.Message);
 			}
+		}
+
+		/// <summary>
+		/// 自定义数值提示信息: the tooltip for the point under the mouse, its time and value in the
+		/// same format as the cursor labels.
+		/// </summary>
+		private string MyPointValueHandler(ZedGraphControl sender, GraphPane pane, CurveItem curve, int iPt)
+		{
+			PointPair pt = curve.Points[iPt];
+			return "t: " + pt.X.ToString("F3") + "\t" + "y: " + pt.Y.ToString("F3");
 		}
 
 		/// <summary>

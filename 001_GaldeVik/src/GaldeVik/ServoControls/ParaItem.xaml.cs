@@ -267,5 +267,84 @@ namespace GaldeVik.ServoControls
         internal void SetAdditionList(List<int> bitNumList)
         {   
         }
+
+        /// <summary>
+        /// False makes the value text box read-only and disables the choice box.
+        /// </summary>
+        public bool AllowUserInput
+        {
+            get { return (bool)GetValue(AllowUserInputProperty); }
+            set { SetValue(AllowUserInputProperty, value); }
+        }
+        public static readonly DependencyProperty AllowUserInputProperty = DependencyProperty.Register("AllowUserInput", typeof(bool),
+            typeof(ParaItem), new PropertyMetadata(true, OnAllowUserInputChanged));
+
+        private static void OnAllowUserInputChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ParaItem item = (ParaItem)d;
+            item.tbValue.IsReadOnly = !(bool)e.NewValue;
+            item.cbValue.IsEnabled = (bool)e.NewValue;
+        }
+
+        /// <summary>
+        /// Kept for the markup that sets it; a ParaItem writes on focus loss and has no set button.
+        /// </summary>
+        public bool EnableSetButton
+        {
+            get { return (bool)GetValue(EnableSetButtonProperty); }
+            set { SetValue(EnableSetButtonProperty, value); }
+        }
+        public static readonly DependencyProperty EnableSetButtonProperty = DependencyProperty.Register("EnableSetButton", typeof(bool),
+            typeof(ParaItem), new PropertyMetadata(false));
+
+        /// <summary>
+        /// Kept for the markup that sets it; the row draws no rounded border.
+        /// </summary>
+        public CornerRadius CornerRadius
+        {
+            get { return (CornerRadius)GetValue(CornerRadiusProperty); }
+            set { SetValue(CornerRadiusProperty, value); }
+        }
+        public static readonly DependencyProperty CornerRadiusProperty = DependencyProperty.Register("CornerRadius", typeof(CornerRadius),
+            typeof(ParaItem), new PropertyMetadata(new CornerRadius()));
+
+        /// <summary>
+        /// Background and border brushes shown while the mouse is over the row; null keeps the
+        /// row's own brushes.
+        /// </summary>
+        public Brush MouseOverBackColor
+        {
+            get { return (Brush)GetValue(MouseOverBackColorProperty); }
+            set { SetValue(MouseOverBackColorProperty, value); }
+        }
+        public static readonly DependencyProperty MouseOverBackColorProperty = DependencyProperty.Register("MouseOverBackColor", typeof(Brush),
+            typeof(ParaItem), new PropertyMetadata(null));
+
+        public Brush MouseOverBorderColor
+        {
+            get { return (Brush)GetValue(MouseOverBorderColorProperty); }
+            set { SetValue(MouseOverBorderColorProperty, value); }
+        }
+        public static readonly DependencyProperty MouseOverBorderColorProperty = DependencyProperty.Register("MouseOverBorderColor", typeof(Brush),
+            typeof(ParaItem), new PropertyMetadata(null));
+
+        private Brush normalBackground;
+        private Brush normalBorderBrush;
+
+        protected override void OnMouseEnter(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnMouseEnter(e);
+            normalBackground = Background;
+            normalBorderBrush = BorderBrush;
+            if (MouseOverBackColor != null) Background = MouseOverBackColor;
+            if (MouseOverBorderColor != null) BorderBrush = MouseOverBorderColor;
+        }
+
+        protected override void OnMouseLeave(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            if (MouseOverBackColor != null) Background = normalBackground;
+            if (MouseOverBorderColor != null) BorderBrush = normalBorderBrush;
+        }
     }
 }
