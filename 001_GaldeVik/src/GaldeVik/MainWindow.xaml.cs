@@ -4,6 +4,9 @@
  * preview-mouse events in their Loaded handlers.
  */
 using GaldeVik.GeneralService;
+using GaldeVik.MenuTabControl;
+using GaldeVik.MenuTabFrame;
+using GaldeVik.PageEvent;
 using GaldeVik.Protocol;
 using GaldeVik.ServoControls;
 using System;
@@ -30,11 +33,49 @@ namespace GaldeVik
 
         private DispatcherTimer statusTimer;
 
+        // Parameter, running, sampling/curve-analysis and alarm pages.
+        private ParameterPage paraPage;
+        private RunningTabCtrl runTab;
+        private SignalGraphPage sigPage;
+        private SampleTabCtrl sampleTab;
+        private CurveAnalyTabCtrl analyTab;
+        private ErrorInfoTabCtrl errTab;
+        private ErrorInfoPage errPage;
+
         public MainWindow()
         {
             InitializeComponent();
 
             App.ProtocolUpLayerMan1.protocolDataM.UpdateHMI += LoginDataReceived;
+
+            // Parameter, running, sampling/curve-analysis and alarm pages. The sampling and
+            // analysis strips are bound to the graph page before they load, because their handlers
+            // reach the graph through it.
+            paraPage = new ParameterPage();
+            sigPage = new SignalGraphPage();
+            sampleTab = new SampleTabCtrl();
+            sampleTab.BindControlPage(sigPage);
+            analyTab = new CurveAnalyTabCtrl();
+            analyTab.BindControlPage(sigPage);
+            sigPage.BindAnaylTab(analyTab);
+            sigPage.BindSampleTab(sampleTab);
+            runTab = new RunningTabCtrl();
+            runTab.BindControlPage(sigPage);
+            runTab.SatrtRefreshEvent += RunTab_SatrtRefreshEvent;
+            errPage = new ErrorInfoPage();
+            errTab = new ErrorInfoTabCtrl();
+            errTab.BindControlPage(errPage);
+            ParaFrame.Content = paraPage;
+            RunHost.Content = runTab;
+            SignalFrame.Content = sigPage;
+            ErrTabHost.Content = errTab;
+            ErrFrame.Content = errPage;
+            // Connect, disconnect and login reach the strips whose own code does not subscribe.
+            App.CommLayer.ComLayerStartEventHdl += analyTab.ConnectedEvent;
+            App.CommLayer.ComLayerCloseEventHdl += analyTab.DisconnectedEvent;
+            LoginEvent += analyTab.LoginEvent;
+            App.CommLayer.ComLayerStartEventHdl += errTab.ConnectedEvent;
+            LoginEvent += sampleTab.LoginEvent;
 
             statusTimer = new DispatcherTimer();
             statusTimer.Interval = TimeSpan.FromMilliseconds(200);
@@ -47,6 +88,8 @@ namespace GaldeVik
             StatusRead st = App.ProtocolUpLayerMan1.statReadCtrl;
             SidePanel.disTimer_Tick(st);
             SidePanel.SetVersionInfo(App.CommLayer.IsConnect, App.ProtocolUpLayerMan1.paraCtrl.ServoVersion);
+            runTab.TimerTick(st);
+            paraPage.ParaListControl.TimerTick();
         }
 
         /// <summary>
@@ -54,6 +97,7 @@ namespace GaldeVik
         /// </summary>
         public void UpdateStiffness()
         {
+            paraPage.UpdateDatagrid();
         }
 
         /// <summary>
@@ -61,6 +105,17 @@ namespace GaldeVik
         /// </summary>
         public void UploadParameters()
         {
+            paraPage.UpdateDatagrid();
+            runTab.RefreashParaList();
+        }
+
+        /// <summary>
+        /// A software limit written on the running page is a parameter; the parameter list shows
+        /// it again.
+        /// </summary>
+        private void RunTab_SatrtRefreshEvent(object sender, WriteToRunRefreshActionEventArgs e)
+        {
+            paraPage.UpdateDatagrid();
         }
 
         private void ConnectBtn_Click(object sender, RoutedEventArgs e)
