@@ -11,8 +11,6 @@
 using GaldeVik.GeneralService;
 using GaldeVik.MenuTabControl;
 using GaldeVik.Protocol;
-using GaldeVik.Protocol.TransportDef;
-using GaldeVik.ServoCommLib;
 using GaldeVik.ServoControls;
 using Newtonsoft.Json;
 using System;
