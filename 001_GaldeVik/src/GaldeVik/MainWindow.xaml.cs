@@ -14,6 +14,14 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
+using GaldeVik.GainAdjust;
+using GaldeVik.PageEvent;
+using GaldeVik.ProjectForms;
+using GaldeVik.Properties;
+using GaldeVik.QuickSettingGuide;
+using System.Reflection;
+using System.Windows.Controls;
+using System.Windows.Navigation;
 
 namespace GaldeVik
 {
@@ -41,6 +49,11 @@ namespace GaldeVik
         private CurveAnalyTabCtrl analyTab;
         private ErrorInfoTabCtrl errTab;
         private ErrorInfoPage errPage;
+        // Gain adjust, tuning wizard and loop settings (with the quick setting guide)
+        private GainAdjustMainPage gainPage;
+        private ParasSettingTabCtrl tuneWizard;
+        private QuickGuid quickGuide;
+        private LoopCtrPage loopPage;
 
         public MainWindow()
         {
@@ -77,6 +90,23 @@ namespace GaldeVik
             App.CommLayer.ComLayerStartEventHdl += errTab.ConnectedEvent;
             LoginEvent += sampleTab.LoginEvent;
 
+            gainPage = new GainAdjustMainPage();
+            PageTabs.Items.Add(new TabItem { Header = "Gain adjust", Content = new Frame { Content = gainPage, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
+
+            tuneWizard = new ParasSettingTabCtrl();
+            tuneWizard.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
+            tuneWizard.SatrtBanEvent += TuneWizard_SatrtBanEvent;
+            tuneWizard.limitPage.SatrtRefreshEvent += TuneLimit_SatrtRefreshEvent;
+            tuneWizard.resultconfirmPage.startRefreshEvent += TuneResult_startRefreshEvent;
+            PageTabs.Items.Add(new TabItem { Header = "Tuning wizard", Content = new Frame { Content = tuneWizard, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
+
+            quickGuide = new QuickGuid();
+            quickGuide.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
+            loopPage = new LoopCtrPage();
+            loopPage.BindQuickGuide(quickGuide);
+            loopPage.BindStiffnessWindow(this);
+            PageTabs.Items.Add(new TabItem { Header = "Loop settings", Content = new Frame { Content = loopPage, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
+
             statusTimer = new DispatcherTimer();
             statusTimer.Interval = TimeSpan.FromMilliseconds(200);
             statusTimer.Tick += StatusTimer_Tick;
@@ -90,6 +120,8 @@ namespace GaldeVik
             SidePanel.SetVersionInfo(App.CommLayer.IsConnect, App.ProtocolUpLayerMan1.paraCtrl.ServoVersion);
             runTab.TimerTick(st);
             paraPage.ParaListControl.TimerTick();
+            gainPage.TimerTick(st);
+            tuneWizard.TimerTick(st);
         }
 
         /// <summary>
@@ -98,6 +130,8 @@ namespace GaldeVik
         public void UpdateStiffness()
         {
             paraPage.UpdateDatagrid();
+            gainPage.RefreashParaList();
+            tuneWizard.Refresh();
         }
 
         /// <summary>
@@ -107,6 +141,9 @@ namespace GaldeVik
         {
             paraPage.UpdateDatagrid();
             runTab.RefreashParaList();
+            gainPage.RefreashParaList();
+            tuneWizard.Refresh();
+            loopPage.refresh();
         }
 
         /// <summary>
@@ -116,6 +153,52 @@ namespace GaldeVik
         private void RunTab_SatrtRefreshEvent(object sender, WriteToRunRefreshActionEventArgs e)
         {
             paraPage.UpdateDatagrid();
+        }
+
+        /// <summary>
+        /// The tuning wizard's Finish: the wizard goes back to its first step, where the next
+        /// tuning starts.
+        /// </summary>
+        private void TuneWizard_SatrtBanEvent(object sender, BanOtherPageActionEventArgs e)
+        {
+            tuneWizard.PageExternChange();
+        }
+
+        /// <summary>
+        /// The wizard's limit step wrote limits, run direction and speed to the drive.
+        /// </summary>
+        private void TuneLimit_SatrtRefreshEvent(object sender, WriteToRunRefreshActionEventArgs e)
+        {
+            UploadParameters();
+        }
+
+        /// <summary>
+        /// The wizard's result step read the parameters back from the drive.
+        /// </summary>
+        private void TuneResult_startRefreshEvent(object sender, TuneToRunActionEventArgs e)
+        {
+            UploadParameters();
+        }
+
+        /// <summary>
+        /// A finished wizard has loaded the new project's parameters, so the pages show them.
+        /// </summary>
+        private void NewProjectBtn_Click(object sender, RoutedEventArgs e)
+        {
+            NewProject newProject = new NewProject();
+            newProject.Owner = this;
+            if (newProject.ShowDialog() == true)
+                UploadParameters();
+        }
+
+        private void SoftwareInfoBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            SoftwareInfo info = new SoftwareInfo();
+            info.Owner = this;
+            info.SetSoftwareName(ResourceString.GaldeVik);
+            info.SetSoftwareVersion(assembly.GetName().Version.ToString(2), System.IO.File.GetLastWriteTime(assembly.Location).ToString("yyyyMMdd"));
+            info.ShowDialog();
         }
 
         private void ConnectBtn_Click(object sender, RoutedEventArgs e)
