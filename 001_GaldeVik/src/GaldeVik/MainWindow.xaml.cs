@@ -15,7 +15,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using GaldeVik.GainAdjust;
-using GaldeVik.PageEvent;
 using GaldeVik.ProjectForms;
 using GaldeVik.Properties;
 using GaldeVik.QuickSettingGuide;
