@@ -115,7 +115,7 @@ namespace ZedGraph
         }
 
         /// <summary>The list the curve reads; it stays bound to it, so added points belong to the curve.</summary>
-        internal IPointList Points { get; }
+        public IPointList Points { get; }
         public Color Color { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsY2Axis { get; set; }

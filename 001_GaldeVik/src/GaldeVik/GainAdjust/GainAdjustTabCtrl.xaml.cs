@@ -21,7 +21,6 @@ using GaldeVik.Protocol.ParaCtrl;
 using GaldeVik.Protocol;
 using GaldeVik.GeneralService;
 using GaldeVik.ServoControls;
-using GaldeVik.Miscellaneous;
 using GaldeVik.QuickSettingGuide;
 using GaldeVik.MenuTabFrame;
 using System.Windows.Input;

@@ -16,15 +16,10 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using GaldeVik.Protocol;
-using GaldeVik.GeneralService.UsrHelper;
-using GaldeVik.USBProtocolManage;
 using GaldeVik.ServoControls;
-using GaldeVik.GeneralService.LogService;
 using GaldeVik.Properties;
 using GaldeVik.MenuTabFrame;
 using GaldeVik.MenuTabControl;
-using GaldeVik.Dialogs;
-using GaldeVik.ServoHost;
 using static GaldeVik.GeneralService.ConfigurationProcess;
 
 namespace GaldeVik.GainAdjust

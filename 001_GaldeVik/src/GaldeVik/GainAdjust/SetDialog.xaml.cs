@@ -7,7 +7,6 @@
  * EEPROM-and-file save happens later, when the owner calls TimerTick and the drive is no longer
  * enabled. Upload reads every parameter and relinks the controls.
  */
-using GaldeVik.Dialog;
 using GaldeVik.GeneralService;
 using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.MenuTabControl;

@@ -14,7 +14,6 @@ using GaldeVik.GeneralService;
 using System.Resources;
 using GaldeVik.Properties;
 using Binding = System.Windows.Data.Binding;
-using MessageBox = GaldeVik.ServoControls.MessageBox;
 using ModalDialogHandler = GaldeVik.ServoControls.ModalDialogHandler;
 using EDialogTheme = GaldeVik.ServoControls.EDialogTheme;
 namespace GaldeVik.ProjectForms

@@ -15,7 +15,6 @@ using System.Windows.Media;
 using GaldeVik.Communication;
 using static GaldeVik.GeneralService.UserConfiguration;
 using GaldeVik.Properties;
-using GaldeVik.Properties.CommonDefinition;
 using GaldeVik.Protocol.ParaCtrl;
 using GaldeVik.ProtocolUpLayer.Protocol.ParaCtrl;
 using System.Drawing;

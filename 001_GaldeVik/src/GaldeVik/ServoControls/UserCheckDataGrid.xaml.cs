@@ -22,14 +22,11 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using GaldeVik.Communicate;
 using GaldeVik.GeneralService;
-using GaldeVik.ParameterWin;
 using GaldeVik.Properties;
 using GaldeVik.Protocol.ParaCtrl;
 using System.Windows.Controls.Primitives;
 using GaldeVik.Communication;
-using GaldeVik.Alert;
 
 namespace GaldeVik.ServoControls
 {
