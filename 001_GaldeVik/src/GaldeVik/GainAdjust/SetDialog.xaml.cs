@@ -7,9 +7,8 @@
  * EEPROM-and-file save happens later, when the owner calls TimerTick and the drive is no longer
  * enabled. Upload reads every parameter and relinks the controls.
  */
-using GaldeVik.Dialog;
 using GaldeVik.GeneralService;
-using GaldeVik.GeneralService.ConfigurationProcess;
+using static GaldeVik.GeneralService.ConfigurationProcess;
 using GaldeVik.MenuTabControl;
 using GaldeVik.PageEvent;
 using GaldeVik.Properties;
