@@ -4,6 +4,9 @@
  * preview-mouse events in their Loaded handlers.
  */
 using GaldeVik.GeneralService;
+using GaldeVik.MenuTabControl;
+using GaldeVik.MenuTabFrame;
+using GaldeVik.PageEvent;
 using GaldeVik.Protocol;
 using GaldeVik.ServoControls;
 using System;
@@ -12,7 +15,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using GaldeVik.GainAdjust;
-using GaldeVik.PageEvent;
 using GaldeVik.ProjectForms;
 using GaldeVik.Properties;
 using GaldeVik.QuickSettingGuide;
@@ -38,6 +40,14 @@ namespace GaldeVik
 
         private DispatcherTimer statusTimer;
 
+        // Parameter, running, sampling/curve-analysis and alarm pages.
+        private ParameterPage paraPage;
+        private RunningTabCtrl runTab;
+        private SignalGraphPage sigPage;
+        private SampleTabCtrl sampleTab;
+        private CurveAnalyTabCtrl analyTab;
+        private ErrorInfoTabCtrl errTab;
+        private ErrorInfoPage errPage;
         // Gain adjust, tuning wizard and loop settings (with the quick setting guide)
         private GainAdjustMainPage gainPage;
         private ParasSettingTabCtrl tuneWizard;
@@ -49,6 +59,35 @@ namespace GaldeVik
             InitializeComponent();
 
             App.ProtocolUpLayerMan1.protocolDataM.UpdateHMI += LoginDataReceived;
+
+            // Parameter, running, sampling/curve-analysis and alarm pages. The sampling and
+            // analysis strips are bound to the graph page before they load, because their handlers
+            // reach the graph through it.
+            paraPage = new ParameterPage();
+            sigPage = new SignalGraphPage();
+            sampleTab = new SampleTabCtrl();
+            sampleTab.BindControlPage(sigPage);
+            analyTab = new CurveAnalyTabCtrl();
+            analyTab.BindControlPage(sigPage);
+            sigPage.BindAnaylTab(analyTab);
+            sigPage.BindSampleTab(sampleTab);
+            runTab = new RunningTabCtrl();
+            runTab.BindControlPage(sigPage);
+            runTab.SatrtRefreshEvent += RunTab_SatrtRefreshEvent;
+            errPage = new ErrorInfoPage();
+            errTab = new ErrorInfoTabCtrl();
+            errTab.BindControlPage(errPage);
+            ParaFrame.Content = paraPage;
+            RunHost.Content = runTab;
+            SignalFrame.Content = sigPage;
+            ErrTabHost.Content = errTab;
+            ErrFrame.Content = errPage;
+            // Connect, disconnect and login reach the strips whose own code does not subscribe.
+            App.CommLayer.ComLayerStartEventHdl += analyTab.ConnectedEvent;
+            App.CommLayer.ComLayerCloseEventHdl += analyTab.DisconnectedEvent;
+            LoginEvent += analyTab.LoginEvent;
+            App.CommLayer.ComLayerStartEventHdl += errTab.ConnectedEvent;
+            LoginEvent += sampleTab.LoginEvent;
 
             gainPage = new GainAdjustMainPage();
             PageTabs.Items.Add(new TabItem { Header = "Gain adjust", Content = new Frame { Content = gainPage, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
@@ -78,7 +117,8 @@ namespace GaldeVik
             StatusRead st = App.ProtocolUpLayerMan1.statReadCtrl;
             SidePanel.disTimer_Tick(st);
             SidePanel.SetVersionInfo(App.CommLayer.IsConnect, App.ProtocolUpLayerMan1.paraCtrl.ServoVersion);
-
+            runTab.TimerTick(st);
+            paraPage.ParaListControl.TimerTick();
             gainPage.TimerTick(st);
             tuneWizard.TimerTick(st);
         }
@@ -88,6 +128,7 @@ namespace GaldeVik
         /// </summary>
         public void UpdateStiffness()
         {
+            paraPage.UpdateDatagrid();
             gainPage.RefreashParaList();
             tuneWizard.Refresh();
         }
@@ -97,9 +138,20 @@ namespace GaldeVik
         /// </summary>
         public void UploadParameters()
         {
+            paraPage.UpdateDatagrid();
+            runTab.RefreashParaList();
             gainPage.RefreashParaList();
             tuneWizard.Refresh();
             loopPage.refresh();
+        }
+
+        /// <summary>
+        /// A software limit written on the running page is a parameter; the parameter list shows
+        /// it again.
+        /// </summary>
+        private void RunTab_SatrtRefreshEvent(object sender, WriteToRunRefreshActionEventArgs e)
+        {
+            paraPage.UpdateDatagrid();
         }
 
         /// <summary>
