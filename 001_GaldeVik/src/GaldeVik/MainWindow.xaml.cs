@@ -97,10 +97,12 @@ namespace GaldeVik
             tuneWizard.SatrtBanEvent += TuneWizard_SatrtBanEvent;
             tuneWizard.limitPage.SatrtRefreshEvent += TuneLimit_SatrtRefreshEvent;
             tuneWizard.resultconfirmPage.startRefreshEvent += TuneResult_startRefreshEvent;
+            tuneWizard.tunePage.startRefreshEvent += TuneResult_startRefreshEvent;
             PageTabs.Items.Add(new TabItem { Header = "Tuning wizard", Content = new Frame { Content = tuneWizard, NavigationUIVisibility = NavigationUIVisibility.Hidden } });
 
             quickGuide = new QuickGuid();
             quickGuide.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
+            quickGuide.BindPage(paraPage);
             loopPage = new LoopCtrPage();
             loopPage.BindQuickGuide(quickGuide);
             loopPage.BindStiffnessWindow(this);
@@ -172,11 +174,13 @@ namespace GaldeVik
         }
 
         /// <summary>
-        /// The wizard's result step read the parameters back from the drive.
+        /// The wizard read the parameters back from the drive, after a tune or on the result
+        /// step's upload: the pages show them, and the running page its positioning speeds.
         /// </summary>
         private void TuneResult_startRefreshEvent(object sender, TuneToRunActionEventArgs e)
         {
             UploadParameters();
+            runTab.RefreshVelAfterTune();
         }
 
         /// <summary>
