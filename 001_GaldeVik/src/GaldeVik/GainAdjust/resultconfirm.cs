@@ -74,6 +74,8 @@ namespace GaldeVik.GainAdjust
         
         public void TimerTick(StatusRead shStat)
         {
+            // The list page saves a download to EEPROM on its own tick.
+            listpage.TimerTick();
             // Re-evaluated on every tick, so a logout or disconnect disables both buttons by the
             // next tick.
             if ((GlobalPara.HasLogin == true) && (App.CommLayer.IsConnect))
