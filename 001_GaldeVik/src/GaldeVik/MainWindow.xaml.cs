@@ -94,6 +94,7 @@ namespace GaldeVik
 
             tuneWizard = new ParasSettingTabCtrl();
             tuneWizard.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
+            tuneWizard.BindPage(paraPage);
             tuneWizard.SatrtBanEvent += TuneWizard_SatrtBanEvent;
             tuneWizard.limitPage.SatrtRefreshEvent += TuneLimit_SatrtRefreshEvent;
             tuneWizard.resultconfirmPage.startRefreshEvent += TuneResult_startRefreshEvent;

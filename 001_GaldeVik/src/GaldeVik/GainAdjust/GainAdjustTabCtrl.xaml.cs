@@ -58,6 +58,10 @@ namespace GaldeVik.GainAdjust
         private ParaCtrl.ParaDef curPara;
         private List<StiffnessInfo> xStiff;
         private MainWindow mycontrolWindow;
+        /// <summary>
+        /// The gain dialog last opened; its deferred EEPROM save runs on this page's tick.
+        /// </summary>
+        private SetDialog dialog1;
 
         private bool repeatPos = true;
         private List<string> lists = new List<string>();
@@ -586,6 +590,7 @@ namespace GaldeVik.GainAdjust
         {
             App.CommLayer.ComLayerStartEventHdl += new EventHandler(ConnectedEvent);
             App.CommLayer.ComLayerCloseEventHdl += new EventHandler(DisconnectedEvent);
+            mycontrolWindow = App.HMILayer.mainWindow;
         }
 
         // Do something when disconnected to the target
@@ -753,7 +758,7 @@ namespace GaldeVik.GainAdjust
                 }
 
                 //读参数
-                SetDialog dialog1 = new SetDialog();
+                dialog1 = new SetDialog();
                 // The dialog opens in both branches, including when sampling blocked the read, and
                 // ShowDialog blocks until it is closed.
                 dialog1.ShowDialog();
@@ -821,6 +826,8 @@ namespace GaldeVik.GainAdjust
         /// </summary>
         public void TimerTick(StatusRead shStat)
         {
+            if (dialog1 != null)
+                dialog1.TimerTick();
             // With Enable set, only the frequency digits of both notches are disabled; the width
             // and depth digits keep whatever state they had.
             if (mystatReadCtrl.Enable)//can not move
@@ -2556,7 +2563,7 @@ namespace GaldeVik.GainAdjust
         /// </summary>
         private void importFre2_Click(object sender, RoutedEventArgs e)
         {
-            bool flag = myparaControl.paraSingleCtrl.SetSecondNotchFre(Convert.ToInt32(vibFre1.Text));
+            bool flag = myparaControl.paraSingleCtrl.SetSecondNotchFre(Convert.ToInt32(vibFre2.Text));
 
             if (flag == true)
             {

@@ -36,7 +36,7 @@ namespace GaldeVik.GainAdjust
         ParaControl myparaControl;
         CommandSend mycmdSendCtrl;
         StatusRead mystatReadCtrl;
-        ParameterPage paraPage;
+        internal ParameterPage paraPage;
         MainWindow mycontrolWindow;
 
 
@@ -391,11 +391,11 @@ namespace GaldeVik.GainAdjust
         public bool UploadParaValue()
         {
             bool uploadRlt = true;
-            // Reads every parameter from the drive; the grid on paraPage, where one is set, is
-            // refreshed only after a successful read.
+            // Reads every parameter from the drive; the grid on paraPage is refreshed only after a
+            // successful read.
             uploadRlt = myparaControl.ReadMultiParameters(true, null);
             if (uploadRlt)
-                paraPage?.UpdateDatagrid();
+                paraPage.UpdateDatagrid();
             // Success also needs more than one entry in ParaList, so a read that leaves zero or
             // one entry is reported as a failure. This dialog appears before the download result
             // dialog in downloadSave_Click.

@@ -297,6 +297,7 @@ namespace GaldeVik.GainAdjust
         public void BindPage(GaldeVik.MenuTabFrame.ParameterPage page)
         {
             parameterPage = page;
+            resultconfirmPage.listpage.paraPage = page;
         }
 
         /// <summary>

@@ -302,7 +302,7 @@ namespace GaldeVik.MenuTabControl
             // If the button still offers the time view, the graph was left in the other view;
             // toggling it back and restoring the button text and gain/offset panel means the panel
             // starts consistent the next time it loads.
-            if (FreqCurvBtn.Content == this.FindResource("CurveLoad_TimeAnalyse").ToString())
+            if (Equals(FreqCurvBtn.Content, this.FindResource("CurveLoad_TimeAnalyse").ToString()))
             {
                 sigGraphPage.FrequencyTimeZoneChanged(false);
                 FreqCurvBtn.Content = this.FindResource("CurveLoad_FreqAnalyse").ToString();

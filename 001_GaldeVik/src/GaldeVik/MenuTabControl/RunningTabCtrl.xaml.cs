@@ -423,9 +423,10 @@ namespace GaldeVik.MenuTabControl
 
             // Red text and a tooltip mark a position outside the range from the lower to the upper
             // limit. With limits -1000 and 5000, a position of 6000 turns red, while 5000 itself
-            // stays black. All three boxes must hold integers for the parse to succeed.
-            if (int.Parse(this.nowlimitSet.Text) > int.Parse(this.pluslimitSet.Text) ||
-                int.Parse(this.nowlimitSet.Text) < int.Parse(this._limitSet.Text))
+            // stays black, and so does a box that holds no integer, as the empty boxes do offline.
+            if (int.TryParse(this.nowlimitSet.Text, out int nowPos) && int.TryParse(this.pluslimitSet.Text, out int plusLimit)
+                && int.TryParse(this._limitSet.Text, out int minusLimit)
+                && (nowPos > plusLimit || nowPos < minusLimit))
             {
                 this.nowlimitSet.Foreground = new SolidColorBrush(Colors.Red);
                 this.nowlimitSet.ToolTip = ResourceString.OutOfLimitRange;
@@ -534,6 +535,7 @@ namespace GaldeVik.MenuTabControl
             // unloaded and loaded again does not get duplicate events.
             App.CommLayer.ComLayerStartEventHdl += new System.EventHandler(ConnectedEvent);
             App.CommLayer.ComLayerCloseEventHdl += new System.EventHandler(DisconnectedEvent);
+            mainWindow = App.HMILayer.mainWindow;
             App.HMILayer.mainWindow.LoginEvent += new System.EventHandler<SimpleEventArgs<byte>>(LoginEvent);
             paraCtrl.OptModeChangEvent += new System.EventHandler(NotifyOptModChange);
 
@@ -726,11 +728,12 @@ namespace GaldeVik.MenuTabControl
             }
         }
         //检查位置值是否设置有问题（在正限位和负限位之间）
-        public void CheckPositionValue()
+        public bool CheckPositionValue()
         {
             // Checks the position-mode inputs in order: cycle count 0..100 with decimals, speed
             // 0..5000, acceleration and deceleration 0..1000 as integers, then both limit boxes as
-            // integers. The first failing field shows its message and the method returns.
+            // integers. The first failing field shows its message and the method returns false, so
+            // the caller does not start the move.
             double tryParseCircleStateDoublePoint;
             int tryParseParaVelInt, tryParseParaAccInt, tryParseParaDecInt, tryParseParaPositiveInt, tryParseParaNegativeInt;
 
@@ -758,18 +761,18 @@ namespace GaldeVik.MenuTabControl
                 if (Convert.ToDouble(circle.Text) > 100)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MaxJOGPosSetError+"100", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
                 if (Convert.ToDouble(circle.Text) < 0)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MinJOGPosSetError+"0", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
             }
             else
             {
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.PosModePosSetError, EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                return;
+                return false;
             }
             // Speed must be a whole number: "100.5" fails int.TryParse and shows the format
             // message.
@@ -779,18 +782,18 @@ namespace GaldeVik.MenuTabControl
                 if (Convert.ToInt32(paraVel.tb_Para.Text) > 5000)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MaxVelSetError + "5000", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
                 if (Convert.ToInt32(paraVel.tb_Para.Text) < 0)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MinVelSetError+"0", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
             }
             else
             {
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.VelSetError, EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                return;
+                return false;
             }
             // Position-mode acceleration and deceleration are capped at 1000, lower than the 3000
             // allowed for the velocity and jog ramps.
@@ -800,18 +803,18 @@ namespace GaldeVik.MenuTabControl
                 if (Convert.ToInt32(paraAcc.tb_Para.Text) > 1000)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MaxAccSetError+"1000", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
                 if (Convert.ToInt32(paraAcc.tb_Para.Text) < 0)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MinAccSetError + "0", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
             }
             else
             {
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.AccSetError, EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                return;
+                return false;
             }
             bool checkParaDecInput = int.TryParse(paraDec.tb_Para.Text, out tryParseParaDecInt);
             if (checkParaDecInput)
@@ -819,18 +822,18 @@ namespace GaldeVik.MenuTabControl
                 if (Convert.ToInt32(paraDec.tb_Para.Text) > 1000)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MaxDecSetError+"1000", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
                 if (Convert.ToInt32(paraDec.tb_Para.Text) < 0)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.MinDecSetError + "0", EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                    return;
+                    return false;
                 }
             }
             else
             {
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.DecSetError, EDialogTheme.INFO, ResourceString.OKButtonText, "");
-                return;
+                return false;
             }
             // The last step shows RangeSetError2 when either limit box does not parse as an
             // integer.
@@ -843,19 +846,23 @@ namespace GaldeVik.MenuTabControl
                 {
 
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMaximum + "2147483647", EDialogTheme.INFO, ResourceString.OKButtonText, "");
+                    return false;
                 }
                 else if (Convert.ToInt32(_limitSet.Text) < -Int32.MaxValue)
                 {
 
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMinimum + "-2147483647", EDialogTheme.INFO, ResourceString.OKButtonText, "");
+                    return false;
                 }
                 else if (Convert.ToInt32(pluslimitSet.Text) > Int32.MaxValue)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMaximum + "2147483647", EDialogTheme.INFO, ResourceString.OKButtonText, "");
+                    return false;
                 }
                 else if (Convert.ToInt32(pluslimitSet.Text) < -Int32.MaxValue)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMinimum + "-2147483647", EDialogTheme.INFO, ResourceString.OKButtonText, "");
+                    return false;
                 }
                 else
                 {
@@ -866,8 +873,10 @@ namespace GaldeVik.MenuTabControl
             {
 
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.RangeSetError2, EDialogTheme.INFO, ResourceString.OKButtonText, "");
+                return false;
             }
 
+            return true;
         }
         /// <summary>
         /// Position Mode Forward
@@ -889,7 +898,7 @@ namespace GaldeVik.MenuTabControl
             }
             else if (cblist.SelectedIndex == 0)
             {
-                CheckPositionValue();//Check the forward and negative limit.
+                if (!CheckPositionValue()) return;//Check the forward and negative limit.
                 // A cycle count of 0 would be a move of no length, so it is refused with a
                 // message.
                 if (Convert.ToDouble(circle.Text) == 0)
@@ -968,7 +977,7 @@ namespace GaldeVik.MenuTabControl
                 // Repeat branch: repeatflag 1 and REPEAT_RUN true, and no target position is
                 // computed. FlagForStart locks the start controls through TimerTick until
                 // stopPosition_Click sets FlagStopNow.
-                CheckPositionValue();
+                if (!CheckPositionValue()) return;
                 paraCtrl.paraSingleCtrl.SetServoOperationMode(ParaCtrl.OperationMode.PositionMode);
                 //repeatflag is a global variable in MainWindow,means the cycle times is infinity
                 //but when you set the cyclenumber it will be stop once it arrive the cycles
@@ -1006,7 +1015,7 @@ namespace GaldeVik.MenuTabControl
             }
             else if (cblist.SelectedIndex == 0)
             {
-                CheckPositionValue();//Check the forward and negative limit.
+                if (!CheckPositionValue()) return;//Check the forward and negative limit.
                 if (Convert.ToDouble(circle.Text) == 0)
                 {
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information,ResourceString.NowCycleIsZero, EDialogTheme.INFO, ResourceString.OKButtonText, "");
@@ -1072,7 +1081,7 @@ namespace GaldeVik.MenuTabControl
             }
             else
             {
-                CheckPositionValue();//Check the forward and negative limit.
+                if (!CheckPositionValue()) return;//Check the forward and negative limit.
 
                 paraCtrl.paraSingleCtrl.SetServoOperationMode(ParaCtrl.OperationMode.PositionMode);
                 //repeatflag is a global variable in MainWindow,means the cycle times is infinity

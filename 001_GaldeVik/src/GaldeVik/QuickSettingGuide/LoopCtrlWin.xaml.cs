@@ -21,6 +21,7 @@ namespace GaldeVik.QuickSettingGuide
         public LoopCtrlWin()
         {
             InitializeComponent();
+            ucStiffPara.bindWindowControl(App.HMILayer.mainWindow);
             if(App.ProtocolUpLayerMan1.paraCtrl.ParaList!=null && App.ProtocolUpLayerMan1.paraCtrl.ParaList.Count >0)
             {
                 ucStiffPara.ParaLink();

@@ -43,11 +43,11 @@ namespace GaldeVik.QuickSettingGuide
                 {
                     paraTorqSetMin.ParaLink(item);
                 }
-                else if (item.ParaIndex.paraInd == (int)eParaIndex.TC_IncLim_Max)
+                else if (item.ParaIndex.paraInd == Protocol.ProtocolParaIndex.TorTime)
                 {
                     paraTime1.ParaLink(item);
                 }
-                else if (item.ParaIndex.paraInd == (int)eParaIndex.TC_IncLim_Min)
+                else if (item.ParaIndex.paraInd == Protocol.ProtocolParaIndex.TorTime2)
                 {
                     paraTime2.ParaLink(item);
                 }
