@@ -3,9 +3,9 @@
  * servo parameter. ParaLink binds a ParaDef and shows its name, value and unit; SetLabelText
  * replaces the name. When the text box loses focus, a number within the parameter's MIN and MAX
  * is written back into the bound ParaDef's ParaValue; other text stays in the box for the owner
- * to check and the ParaValue keeps its old value. AllowUserInput makes the box editable,
- * EnableSetButton shows a button that also writes the value to the drive, and the row takes
- * MouseOverBackColor and MouseOverBorderColor while the mouse is over it.
+ * to check and the ParaValue keeps its old value. AllowUserInput makes the box editable, and the
+ * row takes MouseOverBackColor and MouseOverBorderColor while the mouse is over it. EnableSetButton
+ * only holds the value the markup sets, as on ParaItem.
  */
 using System;
 using System.Windows;
@@ -26,7 +26,7 @@ namespace GaldeVik.ServoControls
             DependencyProperty.Register("AllowUserInput", typeof(bool), typeof(ParaItemSimple), new PropertyMetadata(false, OnAllowUserInputChanged));
 
         public static readonly DependencyProperty EnableSetButtonProperty =
-            DependencyProperty.Register("EnableSetButton", typeof(bool), typeof(ParaItemSimple), new PropertyMetadata(false, OnEnableSetButtonChanged));
+            DependencyProperty.Register("EnableSetButton", typeof(bool), typeof(ParaItemSimple), new PropertyMetadata(false));
 
         public static readonly DependencyProperty CornerRadiusProperty =
             DependencyProperty.Register("CornerRadius", typeof(CornerRadius), typeof(ParaItemSimple), new PropertyMetadata(new CornerRadius(0)));
@@ -99,11 +99,6 @@ namespace GaldeVik.ServoControls
             ((ParaItemSimple)d).tb_Para.IsReadOnly = !(bool)e.NewValue;
         }
 
-        private static void OnEnableSetButtonChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((ParaItemSimple)d).btnSet.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed;
-        }
-
         /// <summary>
         /// Writes the box's number into ParaValue and returns true when it lies within the
         /// parameter's MIN and MAX; returns false and changes nothing otherwise.
@@ -122,18 +117,6 @@ namespace GaldeVik.ServoControls
         {
             if (this.tb_Para.IsReadOnly) return;
             StoreValue();
-        }
-
-        private void btnSet_Click(object sender, RoutedEventArgs e)
-        {
-            if (StoreValue())
-            {
-                App.ProtocolUpLayerMan1.paraCtrl.WriteSingleParameter(curPara);
-            }
-            else
-            {
-                ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.EnterValidNumber, EDialogTheme.INFO, ResourceString.OKButtonText);
-            }
         }
 
         private void paraItemSimpleIns_MouseEnter(object sender, MouseEventArgs e)
