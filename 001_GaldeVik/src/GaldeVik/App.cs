@@ -37,6 +37,10 @@ namespace GaldeVik
             CommLayer = new CommLayerMan();
             ProtocolUpLayerMan1 = new ProtocolUpLayerMan(CommLayer);
             ProtocolUpLayerMan1.paraCtrl.ReadParaFromFile(GlobalPara.StdParaPath);
+            // The default project gets the folders the new-project wizard makes, so the pages can
+            // save into it before any project is created.
+            foreach (string folder in new[] { "\\Parameter\\export", "\\SampleFiles", "\\ConfigureFiles" })
+                System.IO.Directory.CreateDirectory(GlobalPara.DefaultPrjPath + folder);
 
             HMILayer = new HMILayerMng();
             HMILayer.Run();

@@ -461,8 +461,8 @@ namespace GaldeVik.MenuTabControl
                     {
 
                     }
-                    if ((Convert.ToInt32(nowlimitSet.Text) < TargetPosValue + 0.002 * encNum * reductionRatio &&
-                        Convert.ToInt32(nowlimitSet.Text) > TargetPosValue - 0.002 * encNum * reductionRatio) || ModeOperation == 3)
+                    if ((int.TryParse(nowlimitSet.Text, out int curPos) && curPos < TargetPosValue + 0.002 * encNum * reductionRatio &&
+                        curPos > TargetPosValue - 0.002 * encNum * reductionRatio) || ModeOperation == 3)
                     {
                         startFor.IsEnabled = true;
                         startBack.IsEnabled = true;
@@ -486,8 +486,8 @@ namespace GaldeVik.MenuTabControl
                     {
 
                     }
-                        if ((Convert.ToInt32(nowlimitSet.Text) < TargetPosValue + 0.002 * encNum * reductionRatio &&
-                        Convert.ToInt32(nowlimitSet.Text) > TargetPosValue - 0.002 * encNum * reductionRatio) || ModeOperation == 3)
+                        if ((int.TryParse(nowlimitSet.Text, out int curPos) && curPos < TargetPosValue + 0.002 * encNum * reductionRatio &&
+                        curPos > TargetPosValue - 0.002 * encNum * reductionRatio) || ModeOperation == 3)
                     {
                         startFor.IsEnabled = true;
                         startBack.IsEnabled = true;
