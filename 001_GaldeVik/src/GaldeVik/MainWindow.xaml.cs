@@ -120,6 +120,9 @@ namespace GaldeVik
             StatusRead st = App.ProtocolUpLayerMan1.statReadCtrl;
             SidePanel.disTimer_Tick(st);
             SidePanel.SetVersionInfo(App.CommLayer.IsConnect, App.ProtocolUpLayerMan1.paraCtrl.ServoVersion);
+            // The running page disables the E-Stop while the link is down; it is back with the link.
+            if (App.CommLayer.IsConnect)
+                EmergencyStopFlag.IsEnabled = true;
             runTab.TimerTick(st);
             paraPage.ParaListControl.TimerTick();
             gainPage.TimerTick(st);

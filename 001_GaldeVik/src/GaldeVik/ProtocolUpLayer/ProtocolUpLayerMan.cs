@@ -77,7 +77,12 @@ namespace GaldeVik.ProtocolUpLayer
         {
             // Each call starts a new thread. The reads can block, since ReadChannelConfig alone
             // may wait up to 5 s.
-            readConfigAndParaThread = new Thread(ReadConfigAndPara);
+            // When the chain ends, the main window refreshes the pages from the rebuilt list.
+            readConfigAndParaThread = new Thread(() =>
+            {
+                ReadConfigAndPara();
+                App.HMILayer.mainWindow.Dispatcher.BeginInvoke(new Action(App.HMILayer.mainWindow.UploadParameters));
+            });
             readConfigAndParaThread.Name = "read config and para";
             readConfigAndParaThread.Start();
         }

@@ -46,6 +46,8 @@ namespace GaldeVik.QuickSettingGuide
         ucVelPara.Paralink(App.ProtocolUpLayerMan1.paraCtrl.ParaList);
         DateTime end1 = DateTime.Now;
         ucTorqPara.Paralink(App.ProtocolUpLayerMan1.paraCtrl.ParaList);
+        if (MenuCtrl.SelectedIndex == 4)
+          myQuickGuide.ParaLink(App.ProtocolUpLayerMan1.paraCtrl);
 
         if (oldSelectInd == 4 && MenuCtrl.SelectedIndex != 4)
         {

@@ -577,6 +577,9 @@ namespace GaldeVik.ServoControls
                     ComboBox1.IsDropDownOpen = true;
                     //将显示放在视觉树的最前面
                     ComboBox1.BringIntoView();
+                    // The cell does not enter text editing: column 1 keeps the TextBlock that
+                    // ComboBox1_SelectionChanged writes the pick into.
+                    e.Cancel = true;
                 }
             }
         }
