@@ -205,7 +205,7 @@ namespace GaldeVik.QuickSettingGuide
 
         public void ClearAppliedFlag()
         {
-            Applied = false;
+            Applied = true;
         }
 
         private void QiuckSet_LostFocus(object sender, RoutedEventArgs e)

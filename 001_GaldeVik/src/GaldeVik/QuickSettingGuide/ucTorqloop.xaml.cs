@@ -43,11 +43,11 @@ namespace GaldeVik.QuickSettingGuide
                 {
                     paraTorqSetMin.ParaLink(item);
                 }
-                else if (item.ParaIndex.paraInd == Protocol.ProtocolParaIndex.TorTime)
+                else if (item.ParaIndex.paraInd == (int)eParaIndex.TC_IncLim_Max)
                 {
                     paraTime1.ParaLink(item);
                 }
-                else if (item.ParaIndex.paraInd == Protocol.ProtocolParaIndex.TorTime2)
+                else if (item.ParaIndex.paraInd == (int)eParaIndex.TC_IncLim_Min)
                 {
                     paraTime2.ParaLink(item);
                 }
