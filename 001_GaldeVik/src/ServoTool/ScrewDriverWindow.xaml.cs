@@ -495,6 +495,8 @@ namespace ServoTool
             {
                 _connShown = portOpen;
                 UpdateConnState(portOpen);
+                // A port opened from the drive window comes with that window's new master.
+                if (portOpen) _modbus = _mainWin.modbusSerialMaster;
             }
             if (_serialPort == null || !_serialPort.IsOpen)
                 return;
