@@ -442,28 +442,38 @@ namespace GaldeVik.GainAdjust
         //标称惯量滤波开关
         private void tunrad_Checked(object sender, RoutedEventArgs e)
         {
+            if (switchFlag) return;
             try
             {
-               // Checking sends 1 to the link switch; any exception is discarded, so the box keeps
-               // its new state and no message is shown.
+               // Checking sends 1 to the link switch; on an exception the box returns to its
+               // previous state and an error message is shown.
                myparaControl.paraSingleCtrl.SetServoGainAdLinkSwitch(1);
             }
             catch (Exception)
             {
-
+                switchFlag = true;
+                tunrad.IsChecked = false;
+                switchFlag = false;
+                ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Error, ResourceString.ParameterDownloadFailed,
+                                     EDialogTheme.ERROR, ResourceString.OKButtonText, "", false, false);
             }
         }
 
         private void tunrad_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (switchFlag) return;
             try
             {
-                // Unchecking sends 0, with exceptions discarded the same way as in tunrad_Checked.
+                // Unchecking sends 0, with exceptions handled the same way as in tunrad_Checked.
                 myparaControl.paraSingleCtrl.SetServoGainAdLinkSwitch(0);
             }
             catch (Exception)
             {
-
+                switchFlag = true;
+                tunrad.IsChecked = true;
+                switchFlag = false;
+                ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Error, ResourceString.ParameterDownloadFailed,
+                                     EDialogTheme.ERROR, ResourceString.OKButtonText, "", false, false);
             }
         }
 
@@ -477,8 +487,8 @@ namespace GaldeVik.GainAdjust
             if (e.Key == System.Windows.Input.Key.Enter || e.Key == System.Windows.Input.Key.Space)
             {
                 // An indeterminate (null) IsChecked matches neither branch, so the key leaves it
-                // as it is; the event is not marked handled, so the CheckBox still receives its
-                // own key handling afterwards.
+                // as it is; the event is marked handled, so the CheckBox does not toggle again
+                // through its own key handling.
                 CheckBox checkBox = sender as CheckBox;
 
                 if (checkBox != null && checkBox.IsChecked == true)
@@ -489,6 +499,7 @@ namespace GaldeVik.GainAdjust
                 {
                     checkBox.IsChecked = true;
                 }
+                e.Handled = true;
             }
         }
 
