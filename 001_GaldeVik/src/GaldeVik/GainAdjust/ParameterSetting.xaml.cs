@@ -132,8 +132,11 @@ namespace GaldeVik.GainAdjust
             if (GeneralService.GlobalPara.HasLogin && App.CommLayer.IsConnect)
             {
 
-                // In the connected branch stiff_value, interio_value and gravity_value are not
-                // changed. Only the start and load-mode Checked handlers enable those three boxes.
+                // In the connected branch stiff_value, interio_value and gravity_value follow the
+                // current start and load-mode selections.
+                stiff_value.IsEnabled = start_2.IsChecked == true;
+                interio_value.IsEnabled = learnmode_0.IsChecked == true;
+                gravity_value.IsEnabled = learnmode_0.IsChecked == true;
                 mode_0.IsEnabled = true;
                 mode_1.IsEnabled = true;
                 mode_2.IsEnabled = true;
@@ -563,9 +566,8 @@ namespace GaldeVik.GainAdjust
                 // Rebuilds the value that ParaLink decodes. For example, level_3 (2) with
                 // learnmode_2 (8) and start_1 (0) gives 10.
                 int Mode = StiffLevel + LearnModeSet + StartSet;
-                // The auto-tuning value is sent at this point, before the stiffness, inertia and
-                // gravity fields below are checked.
-                myparaControl.paraSingleCtrl.SetAutoAdjust(Mode);
+                // The auto-tuning value is sent only after the stiffness, inertia and gravity
+                // fields below are checked.
 
 
                 // The preset stiffness is only checked and sent when start_2 is selected; its
@@ -592,9 +594,6 @@ namespace GaldeVik.GainAdjust
                         ServoControls.ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.StiffSetError, ServoControls.EDialogTheme.INFO, ResourceString.OKButtonText);
                         return;
                     }
-                    // The stiffness text has passed TryParse and the range checks, so this
-                    // conversion cannot throw.
-                    myparaControl.paraSingleCtrl.SetServoStiffness(Convert.ToInt32(stiff_value.Text));
                 }
 
                 // Inertia (integer 0 to 5000) and gravity torque (decimal -100 to 100) are both
@@ -647,6 +646,16 @@ namespace GaldeVik.GainAdjust
                         return;
                     }
 
+                }
+                myparaControl.paraSingleCtrl.SetAutoAdjust(Mode);
+                if (start_2.IsChecked == true)
+                {
+                    // The stiffness text has passed TryParse and the range checks, so this
+                    // conversion cannot throw.
+                    myparaControl.paraSingleCtrl.SetServoStiffness(Convert.ToInt32(stiff_value.Text));
+                }
+                if (learnmode_0.IsChecked == true)
+                {
                     // Inertia is sent as an int and gravity torque as a double, matching how each
                     // was parsed above.
                     myparaControl.paraSingleCtrl.SetServoInteriaRatio(Convert.ToInt32(interio_value.Text));
