@@ -184,8 +184,8 @@ namespace GaldeVik.GainAdjust
 
 
         /// <summary>
-        /// A failed write is swallowed silently, so the box stays checked whatever the drive holds;
-        /// the unchecked handler below behaves the same way.
+        /// A failed write is reported and the box is cleared again without writing the switch;
+        /// the unchecked handler below sets it again the same way.
         /// </summary>
         private void tunrad_Checked(object sender, RoutedEventArgs e)
         {
@@ -193,8 +193,15 @@ namespace GaldeVik.GainAdjust
             {
                myparaControl.paraSingleCtrl.SetServoGainAdLinkSwitch(1);//增益联动开关ON
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                tunrad.Unchecked -= tunrad_Unchecked;
+                tunrad.IsChecked = false;
+                tunrad.Unchecked += tunrad_Unchecked;
+                ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Error,
+                                                            ex.Message,
+                                                            EDialogTheme.ERROR,
+                                                            ResourceString.OKButtonText, "", false, false);
             }
         }
 
@@ -204,8 +211,15 @@ namespace GaldeVik.GainAdjust
             {
                 myparaControl.paraSingleCtrl.SetServoGainAdLinkSwitch(0);//增益联动开关OFF
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                tunrad.Checked -= tunrad_Checked;
+                tunrad.IsChecked = true;
+                tunrad.Checked += tunrad_Checked;
+                ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Error,
+                                                            ex.Message,
+                                                            EDialogTheme.ERROR,
+                                                            ResourceString.OKButtonText, "", false, false);
             }
         }
 
@@ -420,6 +434,7 @@ namespace GaldeVik.GainAdjust
                 {
                     checkBox.IsChecked = true;
                 }
+                e.Handled = true;
 
             }
         }
