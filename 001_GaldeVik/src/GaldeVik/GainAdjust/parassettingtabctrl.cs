@@ -156,8 +156,8 @@ namespace GaldeVik.GainAdjust
         /// </summary>
         public void Release2Work()
         {
-            // Re-enables Buttons in this page and in any Page that FindLogicalChildren returns.
-            // Only Button controls are touched here.
+            // Re-enables Buttons in this page and in any Page that FindLogicalChildren returns,
+            // and the RadioButtons in the limit page.
             foreach (Button btn in this.FindLogicalChildren<Button>())
             {
                 btn.IsEnabled = true;
@@ -169,6 +169,11 @@ namespace GaldeVik.GainAdjust
                 {
                     btn.IsEnabled = true;
                 }
+            }
+
+            foreach (RadioButton radio in limitPage.FindLogicalChildren<RadioButton>())
+            {
+                radio.IsEnabled = true;
             }
         }
 
