@@ -175,6 +175,8 @@ namespace GaldeVik.MenuTabControl
                 linearConverse_X[i].Reset();
                 linearConverse_Y[i].Reset();
             }
+            sigGraphPage.curveCtrl.ResetLinearTransform();
+            sigGraphPage.zedGraphControl.Refresh();
             if (sigGraphPage.curveCtrl.channelArray != null)
             {
                 if (sigGraphPage.curveCtrl.channelArray.Count > 0)
