@@ -702,8 +702,8 @@ namespace GaldeVik.MenuTabFrame
 				if (tabControl.SelectedIndex == 0)
 				{
 					// curveLength is the channelArray index used for a buffer's colour and
-					// isDisplay check; it advances only at the end of the loop body, so the
-					// continue paths leave it unchanged.
+					// isDisplay check; it advances on every path through the loop body, the
+					// continue paths included.
 					channelComCtrlTemp = channelCtrl.channelComCtrl.sampleData;
 					int curveLength = 0;
 					if (channelComCtrlTemp != null)
@@ -713,7 +713,7 @@ namespace GaldeVik.MenuTabFrame
 							if (currentChannel != null && currentChannel.mbuffer[0] != null)
 							{
 								var points = currentChannel.GetPointPairs();
-								if (points == null || points.Length == 0) continue;
+								if (points == null || points.Length == 0) { curveLength++; continue; }
 								var listPoints = points.ToList();
 								var allTempPointPairs = listPoints.Where(p => p == null).ToList();
 								//select pointpair between tStart1 and tEnd1
@@ -735,7 +735,7 @@ namespace GaldeVik.MenuTabFrame
 									if (channelCtrl.channelArray[curveLength].isDisplay)
 										this.GraphTipsForm.tLabel.Inlines.Add(runTemp);
 								}
-								else continue;
+								else { curveLength++; continue; }
 							}
 							curveLength++;
 						}
@@ -1158,6 +1158,7 @@ namespace GaldeVik.MenuTabFrame
 
 			// Resetting the flag makes the first toggle after a load compute the spectrum.
 			this.m_curZoneIsFreq = false;
+			linesExist = freqExist = false;
 
 			pane.CurveList.Clear();
 			pane.GraphObjList.Clear();
@@ -1394,11 +1395,11 @@ namespace GaldeVik.MenuTabFrame
 					Complex[] comTemp = FFTTransform.FFT(temp, false);//FFT求出复数
 					double[] db = FFTTransform.Cmp2Mdl(comTemp);
 					double[] lastTemp = new double[db.Length];
-					// Bin 0 and bin N/2-1 are divided by N and all others multiplied by 2/N. For N
+					// Bin 0 and bin N/2 are divided by N and all others multiplied by 2/N. For N
 					// = 8, bin 0 at 16 becomes 2 and bin 1 at 8 becomes 2.
 					for (int a = 0; a < db.Length; ++a)
 					{//将复数模转换为实际幅值
-						if (a == 0 || a == (db.Length / 2 - 1))
+						if (a == 0 || a == (db.Length / 2))
 						{
 							lastTemp[a] = db[a] / db.Length;
 						}
