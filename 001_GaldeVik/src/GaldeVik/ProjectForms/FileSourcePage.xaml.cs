@@ -24,8 +24,8 @@ namespace GaldeVik.ProjectForms
     public partial class FileSourcePage : Page, NewPrjInterface
     {
         /// <summary>
-        /// Start folder for the file dialog. It is seeded from the global standard-parameter path
-        /// and then replaced by the full path of the last file picked.
+        /// Start folder for the file dialog. It is seeded with the standard-parameter file's folder
+        /// and then replaced by the folder of the last file picked.
         /// </summary>
         private string prevStdParaPath;
         public FileSourcePage()
@@ -33,7 +33,7 @@ namespace GaldeVik.ProjectForms
             InitializeComponent();
             // Read once per page instance, so later changes to GlobalPara.StdParaPath do not reach
             // this page.
-            prevStdParaPath = GlobalPara.StdParaPath;
+            prevStdParaPath = System.IO.Path.GetDirectoryName(GlobalPara.StdParaPath);
         }
 
 
@@ -65,11 +65,11 @@ namespace GaldeVik.ProjectForms
             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 paraPathTxt.Text = openFileDialog.FileName;
-                prevStdParaPath = openFileDialog.FileName;
+                prevStdParaPath = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
                 // DataContext must be the wizard's ProjectConfig here, because the as-cast yields
                 // null for any other type.
                 ProjectConfig source = DataContext as ProjectConfig;
-                source.SetParaFilePath(prevStdParaPath);
+                source.SetParaFilePath(openFileDialog.FileName);
             }
         }
 
