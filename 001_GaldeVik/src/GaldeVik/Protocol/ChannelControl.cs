@@ -57,7 +57,7 @@ namespace GaldeVik.Protocol
         public ChannelControl(ProtocolManager ptclMng, ParaControl paraCtrl)
         {
             // The array has exactly MaxChannelCnt slots here, but ReadXmlFile may replace it with
-            // an array of whatever length the file holds.
+            // an array of whatever length, at least MaxChannelCnt, the file holds.
             channelArray = new Channels[(int)FbkReadSignal.MaxChannelCnt];
             channelComCtrl = new ChannelComCtrl(ptclMng);
             paraControl = paraCtrl;
@@ -261,10 +261,10 @@ namespace GaldeVik.Protocol
                 double maxTime = Math.Max(TorBufTime, CmdSendTime);           
                 // The larger time, 4.375 ms, at a currentFrq of 20000 gives 4.375 * 20000 / 1000 =
                 // 87.5, which rounds up to 88 and is returned after the check below.
-                byte minCycle = (byte)Math.Ceiling(maxTime * currentFrq / 1000.0);
+                int minCycle = (int)Math.Ceiling(maxTime * currentFrq / 1000.0);
 
                 // A cycle of 0, as when no channel is switched on, gives -1.
-                if ((minCycle > 0) && (minCycle < 10.0 * latencyTime))
+                if ((minCycle > 0) && (minCycle < 10.0 * latencyTime) && (minCycle <= byte.MaxValue))
                 {
                     return minCycle;
                 }
@@ -357,7 +357,14 @@ namespace GaldeVik.Protocol
                     // The whole array is replaced with the file's content, so the slot count
                     // follows the file. Stored colours are overwritten by slot position, so a file
                     // with more slots than colorArray throws, and the exception is logged.
-                    channelArray = XmlHelper.XmlDeserializeFromFile<Channels[]>(fileName, Encoding.UTF8);
+                    Channels[] readArray = XmlHelper.XmlDeserializeFromFile<Channels[]>(fileName, Encoding.UTF8);
+                    if (readArray.Length < (int)FbkReadSignal.MaxChannelCnt
+                        || readArray.Any(c => c.dataIndex < 0 || c.dataIndex >= channelComCtrl.chInfoList.Count))
+                    {
+                        GeneralService.Log4NetWrapper.Instance.LogWarn("ChannelControl", "ReadXmlFile()", "通道配置无效");
+                        return false;
+                    }
+                    channelArray = readArray;
 
                     for (int i = 0; i < channelArray.Count(); i++)
                     {
