@@ -169,26 +169,26 @@ namespace GaldeVik.Protocol.ChannelCtrl
         {
             // newData[i] holds the new samples of channel i. Data with fewer columns than
             // configured channels is dropped whole; extra columns are ignored.
-            if ((newData.Count < this.sampleQueueBuffer.Count) || newData.Count == 0)
-                return false;
-
-            List<int> cntList = this.sampleDataCntList;
-            for (int i = 0; i < sampleQueueBuffer.Count && i < newData.Count; i++)
+            lock (this)
             {
-                for (int j = 0; j < newData[i].Count; j++)
+                if ((newData.Count < this.sampleQueueBuffer.Count) || newData.Count == 0)
+                    return false;
+
+                List<int> cntList = this.sampleDataCntList;
+                for (int i = 0; i < sampleQueueBuffer.Count && i < newData.Count; i++)
                 {
-                    lock (this)
+                    for (int j = 0; j < newData[i].Count; j++)
                     {
                         // Example: with sampleFrq 1000, timeUnit is 0.001, so the point with count
                         // 1500 gets x = 1.5. Rounding to 4 places trims floating-point noise.
                         double x = cntList[i] * timeUnit;
                         x = Math.Round(x, 4);
                         sampleQueueBuffer[i].Add(x, newData[i][j]);
+                        cntList[i]++;
                     }
-                    cntList[i]++;
                 }
+                return true;
             }
-            return true;
         }
 
         /// <summary>
@@ -225,54 +225,57 @@ namespace GaldeVik.Protocol.ChannelCtrl
             if (chInfoList.Count <= 0)
                 return false;
 
-            //从第2次零始执行
-            sampleData.Clear();
-            // The buffers and counters are reset together, so index i names the same channel in
-            // all three lists.
-            sampleQueueBuffer.Clear();
-            this.sampleDataCntList.Clear();
-
-            //重新设置采样通道
-            prtCMD.cmdReadSignal.ClearChannel();
-
-            List<ChannelInfo> chList = new List<ChannelInfo>();
-            int channelCnt = 0;
-            // channelArray needs at least FbkReadSignal.MaxChannelCnt entries. Slot i is the
-            // command's channel position, and dataIndex picks the chInfoList entry shown in that
-            // slot.
-            for (int i = 0; i < FbkReadSignal.MaxChannelCnt; i++)
+            lock (this)
             {
-                if (!channelArray[i].switchOn)
-                    continue;
+                //从第2次零始执行
+                sampleData.Clear();
+                // The buffers and counters are reset together, so index i names the same channel in
+                // all three lists.
+                sampleQueueBuffer.Clear();
+                this.sampleDataCntList.Clear();
 
-                // Example: if slot 2 is on with dataIndex 5, this calls AddChannel(2,
-                // chInfoList[5].Index), and that channel becomes the next entry in every buffer
-                // list.
-                prtCMD.cmdReadSignal.AddChannel(i, (int)chInfoList[channelArray[i].dataIndex].Index);
-                chList.Add(chInfoList[channelArray[i].dataIndex]);
+                //重新设置采样通道
+                prtCMD.cmdReadSignal.ClearChannel();
 
-                sampleData.Add(new ZedGraph.RollingPointPairList(SampleDataBuffLen * 6));
-                sampleQueueBuffer.Add(new ZedGraph.PointPairList());
-                channelCnt++;
-            }
-            // If no slot is switched on, the method returns false with the buffers and command
-            // channels already cleared.
-            if (channelCnt > 0)
-            {
-                for (int i = 0; i < channelCnt; i++)
+                List<ChannelInfo> chList = new List<ChannelInfo>();
+                int channelCnt = 0;
+                // channelArray needs at least FbkReadSignal.MaxChannelCnt entries. Slot i is the
+                // command's channel position, and dataIndex picks the chInfoList entry shown in that
+                // slot.
+                for (int i = 0; i < FbkReadSignal.MaxChannelCnt; i++)
                 {
-                    this.sampleDataCntList.Add(0);
-                }
+                    if (!channelArray[i].switchOn)
+                        continue;
 
-                // T is passed to the command unchanged as the sample interval.
-                prtCMD.cmdReadSignal.SampleInterval = T;
-                prtCMD.cmdReadSignal.SetChannelCount(channelCnt);
-                // Gives the feedback parser the chosen channels in the same order as the buffers.
-                prtFeedback.fb_ReadSignal.CurChnlList = chList;
-                return true;
+                    // Example: if slot 2 is on with dataIndex 5, this calls AddChannel(2,
+                    // chInfoList[5].Index), and that channel becomes the next entry in every buffer
+                    // list.
+                    prtCMD.cmdReadSignal.AddChannel(i, (int)chInfoList[channelArray[i].dataIndex].Index);
+                    chList.Add(chInfoList[channelArray[i].dataIndex]);
+
+                    sampleData.Add(new ZedGraph.RollingPointPairList(SampleDataBuffLen * 6));
+                    sampleQueueBuffer.Add(new ZedGraph.PointPairList());
+                    channelCnt++;
+                }
+                // If no slot is switched on, the method returns false with the buffers and command
+                // channels already cleared.
+                if (channelCnt > 0)
+                {
+                    for (int i = 0; i < channelCnt; i++)
+                    {
+                        this.sampleDataCntList.Add(0);
+                    }
+
+                    // T is passed to the command unchanged as the sample interval.
+                    prtCMD.cmdReadSignal.SampleInterval = T;
+                    prtCMD.cmdReadSignal.SetChannelCount(channelCnt);
+                    // Gives the feedback parser the chosen channels in the same order as the buffers.
+                    prtFeedback.fb_ReadSignal.CurChnlList = chList;
+                    return true;
+                }
+                else
+                    return false;
             }
-            else
-                return false;
         }
 
         /// <summary>
