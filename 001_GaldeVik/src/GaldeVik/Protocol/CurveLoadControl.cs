@@ -149,6 +149,9 @@ namespace GaldeVik.Protocol
                                 // was parsed so far and channelArray is not replaced.
                                 if (dataSplit.Length != 2 || channelCnt == 0)
                                 {
+                                    waitingDlg.Dispatcher.Invoke(new Action(() => {
+                                        waitingDlg.Hide();
+                                    }));
                                     return;
                                 }
 
@@ -199,6 +202,9 @@ namespace GaldeVik.Protocol
             catch (Exception ex)
             {
                 GeneralService.Log4NetWrapper.Instance.LogInfo("CurveLoadControl", "ReadPointFromFileThread()", ex.Message);
+                waitingDlg.Dispatcher.Invoke(new Action(() => {
+                    waitingDlg.Hide();
+                }));
             }
         }
         #endregion
