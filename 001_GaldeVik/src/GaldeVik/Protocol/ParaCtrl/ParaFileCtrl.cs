@@ -171,7 +171,11 @@ namespace GaldeVik.Protocol.ParaCtrl
         public bool TransferExportParaToParactrl()
         {
             // Values are copied only when both lists have the same length; a null list or a length
-            // mismatch copies nothing and still returns true.
+            // mismatch copies nothing and returns false.
+            if (exportParaList == null || exportParaList.Count != internParaList.Count)
+            {
+                return false;
+            }
             if (exportParaList != null && exportParaList.Count == internParaList.Count)
             {
                 for (int i = 0; i < exportParaList.Count; i++)
@@ -202,13 +206,10 @@ namespace GaldeVik.Protocol.ParaCtrl
         {
             // Result codes: 0 loaded, 1 CSV gave no list, 2 no companion file, 3 companion file
             // empty, 5 CSV missing, 7 exception while reading or attaching labels; on any nonzero
-            // code the caller's list is left as it was, though the categories are already emptied.
+            // code the caller's list and the categories are left as they were.
             List<ParaDef> paraLists = null;
             if (File.Exists(filePath))
             {
-                // Categories are emptied here, before the file is parsed, so a failed read leaves
-                // them empty.
-                GroupDef.ResetSubParaList();
                 try
                 {
                     paraLists = CSVFileHelper.OpenCSVEnc<ParaDef>(filePath, ref version);
@@ -354,15 +355,16 @@ namespace GaldeVik.Protocol.ParaCtrl
                 return 5;
             }
             // Reached only after a successful read, so the caller's list is replaced only when the
-            // whole file has loaded.
+            // whole file has loaded; the categories are emptied here for the same reason.
+            GroupDef.ResetSubParaList();
             internParaList.Clear();
 
             for (int i = 0; i < paraLists.Count; i++)
             {
                 ParaDef para = paraLists[i];
                 internParaList.Add(para);
-                // Refiles each loaded parameter into the categories emptied at the start of the
-                // read and sets its category text.
+                // Refiles each loaded parameter into the categories emptied above and sets its
+                // category text.
                 GroupDef.AddParaToList(ref para);
                 // motorTypIdind is written only when this parameter has a non-empty first label
                 // set; otherwise the caller's value is left unchanged.
