@@ -53,7 +53,7 @@ namespace GaldeVik.ProtocolUpLayer
             {                
                 // Returns true only when the selected connection's port name is among the serial
                 // ports the system reports right now.
-                if (selectedConnItem != null)
+                if (selectedConnItem is COMConnData)
                 {
                     string[] serialArray = SerialPort.GetPortNames();
                     foreach (var item in serialArray)
