@@ -198,10 +198,9 @@ namespace GaldeVik.QuickSettingGuide
         /// <summary>
         /// Lost-focus check for a gain box whose fallback text is "0". Empty or unparsable text
         /// shows a dialog, puts focus back and sets the text to "0" without committing it. A value
-        /// above MAX or below MIN replaces the text with that bound and shows a dialog, but the
-        /// parameter is not written on that path; the bound is stored the next time the box is
-        /// committed. Only an in-range value is rounded, written and followed by a stiffness
-        /// update.
+        /// above MAX or below MIN replaces the text with that bound, writes the bound to the
+        /// parameter and shows a dialog. Only an in-range value is rounded before it is written and
+        /// followed by a stiffness update.
         /// </summary>
         private void tbLostFocus(object sender, RoutedEventArgs e)
         {
@@ -271,10 +270,11 @@ namespace GaldeVik.QuickSettingGuide
                         }
 
                         // Example: with MAX 100 and text 150, the box shows "100" and the dialog
-                        // names that bound, while the parameter keeps its previous value.
+                        // names that bound, and the parameter is set to that bound.
                         if (parsed > paraArr[index].MAX)
                         {
                             textbox.Text = paraArr[index].MAX.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMaximum + textbox.Text,
@@ -283,8 +283,7 @@ namespace GaldeVik.QuickSettingGuide
                             // Focus moves to the control itself, not back to the box, and the
                             // caret is then put at the start of the clamped text.
                             Focus();
-                            // The main window is notified here even though no parameter value was
-                            // written.
+                            // The main window is notified after the bound was written.
                             controlWindow.UpdateStiffness();
                             textbox.SelectionStart = 0;
                             return;
@@ -293,6 +292,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed < paraArr[index].MIN)
                         {
                             textbox.Text = paraArr[index].MIN.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMinimum + textbox.Text,
@@ -403,6 +403,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed > paraArr[index].MAX)
                         {
                             textbox.Text = paraArr[index].MAX.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMaximum + textbox.Text,
@@ -417,6 +418,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed < paraArr[index].MIN)
                         {
                             textbox.Text = paraArr[index].MIN.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMinimum + textbox.Text,
@@ -525,6 +527,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed > paraArr[index].MAX)
                         {
                             textbox.Text = paraArr[index].MAX.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMaximum + textbox.Text,
@@ -539,6 +542,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed < paraArr[index].MIN)
                         {
                             textbox.Text = paraArr[index].MIN.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMinimum + textbox.Text,
@@ -647,6 +651,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed > paraArr[index].MAX)
                         {
                             textbox.Text = paraArr[index].MAX.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMaximum + textbox.Text,
@@ -661,6 +666,7 @@ namespace GaldeVik.QuickSettingGuide
                         if (parsed < paraArr[index].MIN)
                         {
                             textbox.Text = paraArr[index].MIN.ToString();
+                            paraArr[index].ParaValue = textbox.Text;
                             ModalDialogHandler.Instance.ShowModalWindow(
                                                                         ResourceString.Information,
                                                                         ResourceString.ErrorMinimum + textbox.Text,
@@ -840,6 +846,8 @@ namespace GaldeVik.QuickSettingGuide
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (parent != null)
+                parent.Closing -= OnClose;
             parent = Window.GetWindow(this);
             parent.Closing += OnClose;
         }
