@@ -25,6 +25,7 @@ namespace GaldeVik.ServoControls
         /// </summary>
         private MessageDialog m_ModalDialog;
         private DispatcherTimer timer;
+        private bool isReportingError;
         private ModalDialogHandler(){}
 
         public static ModalDialogHandler Instance
@@ -54,6 +55,7 @@ namespace GaldeVik.ServoControls
                         () =>
                         {
                             m_ModalDialog = new MessageDialog();
+                            MessageDialog dialog = m_ModalDialog;
                             if (m_ModalDialog != Application.Current.MainWindow)
                             {
                                 m_ModalDialog.Owner = Application.Current.MainWindow;                                
@@ -73,15 +75,15 @@ namespace GaldeVik.ServoControls
 
                             if (_isShowCheckBox == false)
                             {
-                                ret = m_ModalDialog.ClickedButton == EButtons.OK ? true : false; 
+                                ret = dialog.ClickedButton == EButtons.OK ? true : false; 
                             }
                             else
                             {
-                                ret = m_ModalDialog.CHECK_IsShowThisMessageAgain.IsChecked == true ? true : false;
+                                ret = dialog.CHECK_IsShowThisMessageAgain.IsChecked == true ? true : false;
                             }
 
-                            m_ModalDialog.Owner = null;                            
-                            m_ModalDialog.Close();
+                            dialog.Owner = null;                            
+                            dialog.Close();
                         }));
                 
                 return ret;
@@ -89,8 +91,19 @@ namespace GaldeVik.ServoControls
             catch(Exception ex)
             {
                 // On any failure, the exception text is shown through a second call with no check
-                // box and no timer, and false is returned.
-                Instance.ShowModalWindow(ResourceString.Information, "Failed to show error message - " + ex.Message, EDialogTheme.INFO, ResourceString.OKButtonText, "", false, false);
+                // box and no timer, unless that second call is itself failing, and false is returned.
+                if (!isReportingError)
+                {
+                    isReportingError = true;
+                    try
+                    {
+                        Instance.ShowModalWindow(ResourceString.Information, "Failed to show error message - " + ex.Message, EDialogTheme.INFO, ResourceString.OKButtonText, "", false, false);
+                    }
+                    finally
+                    {
+                        isReportingError = false;
+                    }
+                }
                 return false;
             }
                        
