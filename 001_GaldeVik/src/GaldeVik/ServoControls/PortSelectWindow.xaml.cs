@@ -59,8 +59,10 @@ namespace GaldeVik.ServoControls
                         byte[] _logoImageBase64 = Convert.FromBase64String(info.LogoImageBase64);
                         using (MemoryStream ms = new MemoryStream(_logoImageBase64))
                         {
-                            System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-                            this.connectImg.Source = ImageTool.ConvertImageToBitmapImage(img);
+                            using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
+                            {
+                                this.connectImg.Source = ImageTool.ConvertImageToBitmapImage(img);
+                            }
                         }
 
                     }                  
