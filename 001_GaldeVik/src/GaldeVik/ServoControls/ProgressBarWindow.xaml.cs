@@ -102,8 +102,10 @@ namespace GaldeVik.ServoControls
                         byte[] _logoImageBase64 = Convert.FromBase64String(info.LogoImageBase64);
                         using (MemoryStream ms = new MemoryStream(_logoImageBase64))
                         {
-                            System.Drawing.Image img = System.Drawing.Image.FromStream(ms);
-                            this.Icon = ImageTool.ConvertImageToBitmapImage(img);                            
+                            using (System.Drawing.Image img = System.Drawing.Image.FromStream(ms))
+                            {
+                                this.Icon = ImageTool.ConvertImageToBitmapImage(img);
+                            }
                         }
 
                     }
