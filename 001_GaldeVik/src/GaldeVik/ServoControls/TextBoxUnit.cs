@@ -131,6 +131,10 @@ namespace GaldeVik.ServoControls
                         case 3:
                             displayVer = inputValue.ToString("#0.000");
                             break;
+                        default:
+                            if (Digits > 3)
+                                displayVer = inputValue.ToString("#0." + new string('0', Digits));
+                            break;
                     }
 
                     string warrning = (string)FindResource("QuickSetting_InputValidRange") + "  [ " + MinValue.ToString() + " , " + MaxValue.ToString() + " ]";
