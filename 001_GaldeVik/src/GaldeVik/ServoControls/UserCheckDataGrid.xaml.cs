@@ -598,7 +598,9 @@ namespace GaldeVik.ServoControls
                 ParaDef dgRow = dgData.Items[slcIndex] as ParaDef;
                 // Rows with a pick list take their value from ComboBox1, so any text typed into
                 // them is replaced by initCellValue. isChanged is not touched on this path.
-                if (dgRow.subCommentMode != 0 || dgRow.SubItemsDic != null)
+                if (!(dgRow.subCommentMode == 0 || dgRow.SubItemsDic == null
+                    || dgRow.SubItemsDic.Count == 0 || dgRow.SubItemsDic[0] == null ||
+                    dgRow.SubItemsDic[0].Count == 0))
                 {
                     //还原之前的数据
                     tmp.Text = initCellValue;
