@@ -179,6 +179,7 @@ namespace ServoTool
                 // The transfer blocks on ReadByte for every reply, so it runs off the UI thread.
                 // This is a foreground thread, so the process stays alive until it returns.
                 Thread thread = new Thread(new ThreadStart(updateFileThread));
+                btn_Update.IsEnabled = false;
                 thread.Start();
             }
             catch (Exception ex)
@@ -209,8 +210,8 @@ namespace ServoTool
             progressBar1.Value = 0;
             mySerialPort.DataReceived -= SerialPort_DataReceived;
             mySerialPort.Write("erase\r\n");
-            // Set to 1000 ms here and not restored afterwards, so it remains the port's read
-            // timeout for later reads.
+            // Set to 1000 ms here and restored to 5000 ms when the erase ends, so later reads use
+            // the usual timeout.
             mySerialPort.ReadTimeout = 1000;
 
             try
@@ -261,8 +262,13 @@ namespace ServoTool
                     tbx_show.AppendText("> 响应超时.\r\n");
                 }));
             }
+            catch (Exception ex)
+            {
+                MessageBox.Show("擦除失败: " + ex.Message);
+            }
             finally
             {
+                mySerialPort.ReadTimeout = 5000;
                 mySerialPort.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
             }
         }
@@ -449,6 +455,10 @@ namespace ServoTool
 
                     if (!sendYmodemPacket(STX, packetNumber, invertedPacketNumber, data, dataSize, CRC, 2))
                     {
+                        this.Dispatcher.Invoke(new Action(() => {
+                            progressBar1.Value = 0;
+                            MessageBox.Show("数据包发送失败，请检查连接并重试");
+                        }));
                         return false;
                     }
 
@@ -472,6 +482,15 @@ namespace ServoTool
                 if (respEOT == 0x15)
                 {
                     mySerialPort.Write(new byte[] { 0x04 }, 0, 1);
+                    respEOT = mySerialPort.ReadByte();
+                    if (respEOT != 0x06)
+                    {
+                        this.Dispatcher.Invoke(new Action(() => {
+                            tbx_show.AppendText("> 结束确认失败，收到: 0x" + respEOT.ToString("X2") + "\r\n");
+                            MessageBox.Show("传输数据被干扰，请把驱动器断电再重新上电，再次尝试更新固件", "提示");
+                        }));
+                        return false;
+                    }
                     Thread.Sleep(50);
                 }
 
