@@ -65,11 +65,11 @@ namespace ServoTool
                     // file lists them. A parameter missing from the file leaves that register
                     // untouched on the drive.
                     int writeCount = 0;
-                    if (parsedParams.ContainsKey("站号"))
+                    if (parsedParams.ContainsKey("站号") && ushort.TryParse(parsedParams["站号"], out ushort addr))
                     {
                         // The new station number is sent to the drive at the current slaveID.
                         // Every later write in this import also goes to that same slaveID.
-                        ushort.TryParse(parsedParams["站号"], out RS485_Addr);
+                        RS485_Addr = addr;
                         modbusSerialMaster.WriteSingleRegister(slaveID, 120, RS485_Addr);
                         writeCount++;
                     }
