@@ -85,8 +85,9 @@ namespace ServoTool
                     this.modbusSerialMaster.WriteSingleRegister(slaveID, address, (ushort)value);
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                Alert(ex.Message);
             }
         }
     }
