@@ -933,6 +933,7 @@ namespace ServoTool
 
             try
             {
+                if (_sampleTimer.IsEnabled) StopAcquisition();
                 SetUIBusy(true);
 
                 // ★ 触发前暂停后台刷新，确保写寄存器命令不被干扰
@@ -1006,6 +1007,7 @@ namespace ServoTool
 
                 DisplayTriggerResults(result);
                 UpdateStatus($"完成! {actualPoints}点×{enabledCh}路");
+                _onResumeBackgroundRefresh?.Invoke();
             }
             catch (Exception ex)
             {
@@ -1066,15 +1068,17 @@ namespace ServoTool
                     var buf = _modbus.ReadHoldingRegisters(_slaveID, 0x000B, 8);
                     for (int ch = 0; ch < 4; ch++)
                         ptBuf[ch] = (int)buf[ch * 2] * 65536 + (int)buf[ch * 2 + 1];
-
-                    int ci = 0;
-                    for (int ch = 0; ch < 4; ch++)
-                    {
-                        if (chEnabled[ch])
-                            result.ChannelData[ci++].Add(ptBuf[ch]);
-                    }
                 }
+                // A failed read leaves the previous point in ptBuf, so later points keep their
+                // index.
                 catch (Exception) { }
+
+                int ci = 0;
+                for (int ch = 0; ch < 4; ch++)
+                {
+                    if (chEnabled[ch])
+                        result.ChannelData[ci++].Add(ptBuf[ch]);
+                }
 
                 if (idx % 50 == 0)
                 {
@@ -1204,6 +1208,7 @@ namespace ServoTool
                     DisplayTriggerResults(result);
                 }
                 UpdateStatus($"重读完成 {actualPoints}点");
+                _onResumeBackgroundRefresh?.Invoke();
             }
             catch (Exception ex)
             {
@@ -1680,10 +1685,10 @@ namespace ServoTool
             for (int i = 0; i < maxPts; i++)
             {
                 var row = new List<string>();
-                // The first column takes the first series' X values rounded to whole numbers. Rows
-                // beyond that series fall back to the row index.
+                // The first column takes the first series' X values. Rows beyond that series fall
+                // back to the row index.
                 if (allSeries.Count > 0 && i < allSeries[0].Count)
-                    row.Add(allSeries[0][i].X.ToString("F0"));
+                    row.Add(allSeries[0][i].X.ToString());
                 else
                     row.Add(i.ToString());
                 for (int c = 0; c < allSeries.Count; c++)
