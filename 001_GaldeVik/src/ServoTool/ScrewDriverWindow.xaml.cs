@@ -402,6 +402,8 @@ namespace ServoTool
                     // Polling stops so that clearing the state register does not collide with a
                     // read. It resumes 300 ms after the write finishes.
                     _refreshTimer?.Stop();
+                    _curveTimer?.Stop();
+                    _swSyncTimer?.Stop();
                     _onPauseBackgroundRefresh?.Invoke();
                     Task.Run(() => {
                         try { _modbus.WriteSingleRegister(_slaveID, REG_SW_IO_STATE, 0); } catch { }
@@ -412,6 +414,8 @@ namespace ServoTool
                         settleTimer.Tick += (s, ev) => {
                             ((DispatcherTimer)s).Stop();
                             _refreshTimer?.Start();
+                            _curveTimer?.Start();
+                            _swSyncTimer?.Start();
                         };
                         settleTimer.Start();
                     }, TaskScheduler.FromCurrentSynchronizationContext());
@@ -519,12 +523,12 @@ namespace ServoTool
                 _refreshTimer.Interval = TimeSpan.FromMilliseconds(restoreMs);
             }
             bool swMode = chkSwIoEnable.IsChecked == true;
-            bool hL = (_swIoState & 0x01) != 0;
-            bool hF = (_swIoState & 0x02) != 0;
-            bool hU = (_swIoState & 0x04) != 0;
+            bool hL = _swIoState == SW_CMD_LOCK;
+            bool hF = _swIoState == SW_CMD_FREE;
+            bool hU = _swIoState == SW_CMD_UNSCREW;
             bool busy = st != 0;
-            // Each button stays enabled while its own bit is held, so it can be pressed again to
-            // stop. Otherwise it is enabled only when the drive reports 0 and no other bit is
+            // Each button stays enabled while its own command is held, so it can be pressed again to
+            // stop. Otherwise it is enabled only when the drive reports 0 and no other command is
             // held. A failed read (st = -1) counts as busy.
             btnSwLock.IsEnabled   = swMode && (hL || (!busy && !hF && !hU));
             btnSwUnscrew.IsEnabled = swMode && (hU || (!busy && !hF && !hL));
@@ -1142,8 +1146,7 @@ namespace ServoTool
         {
             string text;
             bool hL, hF, hU;
-            // Brake is tested first because 0x77 has bits 0x01, 0x02 and 0x04 all set. The bit
-            // tests below would otherwise mark all three held.
+            // Brake is tested first and marks none of the three held.
             if (_swIoState == SW_CMD_BRAKE)
             {
                 text = "软件IO：刹车中";
@@ -1151,9 +1154,9 @@ namespace ServoTool
             }
             else
             {
-                hL = (_swIoState & 0x01) != 0;
-                hF = (_swIoState & 0x02) != 0 || _swIoState == SW_CMD_FREE;
-                hU = (_swIoState & 0x04) != 0;
+                hL = _swIoState == SW_CMD_LOCK;
+                hF = _swIoState == SW_CMD_FREE;
+                hU = _swIoState == SW_CMD_UNSCREW;
                 text = hU ? "软件IO：拧松" :
                        hF ? "软件IO：自由转" :
                        hL ? "软件IO：拧紧" : "软件IO：待机";
@@ -1178,8 +1181,8 @@ namespace ServoTool
             // Unchecking the cycle box runs ChkCycle_Changed, which writes 0 to the cycle enable
             // register before the manual command is sent.
             if (_cycleEnabled) chkCycle.IsChecked = false;
-            // Free toggles on bit 0x02 of the last state read, not on _swRunning.
-            if ((_swIoState & 0x02) != 0) WriteU16(REG_SW_IO_STATE, SW_CMD_STOP);
+            // Free toggles on the last state read being the free command, not on _swRunning.
+            if (_swIoState == SW_CMD_FREE) WriteU16(REG_SW_IO_STATE, SW_CMD_STOP);
             else WriteU16(REG_SW_IO_STATE, SW_CMD_FREE);
         }
 
@@ -1207,9 +1210,9 @@ namespace ServoTool
             }
             else
             {
-                // When the cycle stops, the lock bit is cleared only in the local copy, so the
+                // When the cycle stops, a held lock is cleared only in the local copy, so the
                 // colours update before the next sync read.
-                if ((_swIoState & 0x01) != 0) { _swIoState &= ~0x01; UpdateSwIo(); }
+                if (_swIoState == SW_CMD_LOCK) { _swIoState = SW_CMD_STOP; UpdateSwIo(); }
                 txtCycleStatus.Text = "已停止";
                 txtCycleStatus.Foreground = new SolidColorBrush(Colors.Gray);
             }
@@ -1230,6 +1233,7 @@ namespace ServoTool
             // into 100.
             int.TryParse(txtCycleWait.Text, out _cycleWaitMs);
             if (_cycleWaitMs < 100) _cycleWaitMs = 100;
+            if (_cycleWaitMs > ushort.MaxValue) _cycleWaitMs = ushort.MaxValue;
             txtCycleWait.Text = _cycleWaitMs.ToString();
             if (_serialPort != null && _serialPort.IsOpen)
             {
@@ -1368,10 +1372,12 @@ namespace ServoTool
                 rec.TaskNo = _currentTask;
                 rec.Mode = cmbMode.SelectedIndex == 0 ? "扭力" : "圈数";
                 rec.Result = txtResult.Text;
-                // Values are parsed from the on-screen text, so torques are in the unit selected
-                // at capture time. A parse failure leaves 0.
+                // Values are parsed from the on-screen text, and torques are converted back to
+                // Kgf.cm from the unit selected at capture time. A parse failure leaves 0.
                 double.TryParse(txtTargetTorque.Text, out rec.TargetTorque);
                 double.TryParse(txtPeakTorque.Text.Replace(" Kgf.cm", "").Replace(" N.m", "").Replace(" Lbf.in", ""), out rec.PeakTorque);
+                rec.TargetTorque /= UnitFactor();
+                rec.PeakTorque /= UnitFactor();
                 double.TryParse(txtTurns.Text.Replace(" 圈", ""), out rec.Turns);
                 rec.Fault = txtFault.Text;
                 _records.Add(rec);
