@@ -163,6 +163,15 @@ namespace GaldeVik.Tests
         }
 
         [Fact]
+        public void A_large_four_byte_sample_is_scaled_without_wrapping()
+        {
+            var fb = new FbkReadSignal();
+            fb.CurChnlList = new List<ChannelInfo> { new ChannelInfo { byteWidth = 4, DotDive = 10, DotCnt = 1 } };
+            Assert.True(fb.Interpret(Bytes(CommandManual.id_readSignal, (ushort)6, (byte)1, (byte)0, 300000000)));
+            Assert.Equal(new[] { 300000000.0 }, fb.dataFb[0]);
+        }
+
+        [Fact]
         public void Login_sends_the_password_and_takes_the_level()
         {
             using var drive = new FakeDrive();

@@ -23,7 +23,7 @@ namespace GaldeVik.Protocol
         /// </summary>
         private const int ERR_PK_LOST = 1;
         private const int ERR_NEAR_OFL = 2;
-        private const int ERR_DATA_LOST = 3;
+        private const int ERR_DATA_LOST = 4;
         /// <summary>
         /// The maximum channel count is static, so it is shared by every instance. Frames that
         /// report more channels are rejected.
@@ -70,7 +70,7 @@ namespace GaldeVik.Protocol
                 if (firstPack)
                     firstPack = false;
                 else
-                    if (rxPackID - packId > 1)
+                    if ((byte)(rxPackID - packId) > 1)
                 {
                     hasPackError |= ERR_PK_LOST;
                     Debug.WriteLine("rxId{0},lclId{1}", rxPackID, packId);
@@ -134,7 +134,7 @@ namespace GaldeVik.Protocol
                                 dataFb[id].Add(d2);
                                 break;
                             case 4:
-                                double d4 = (double)(BitConverter.ToInt32(data, 5 + i)*DotDive) / Math.Pow(10, DotCnt);
+                                double d4 = ((double)BitConverter.ToInt32(data, 5 + i)*DotDive) / Math.Pow(10, DotCnt);
                                 dataFb[id].Add(d4);
                                 break;
                             // Any width other than 1, 2 or 4 aborts with false, and the samples
