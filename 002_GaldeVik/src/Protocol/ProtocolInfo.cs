@@ -54,6 +54,7 @@ namespace GaldeVik.Protocol
                 string str = value;
                 string strTmp = str.Substring(1, 2) + str.Substring(4);
                 paraInd = Convert.ToUInt16(strTmp, 16);
+                groupInd = (UInt16)(paraInd / 256);
             }
         }
         /// <summary>
