@@ -172,6 +172,23 @@ namespace GaldeVik.Tests
         }
 
         [Fact]
+        public void A_write_too_long_for_the_packet_is_left_out_and_the_next_packet_starts_with_the_status_read()
+        {
+            var pm = new ProtocolManager();
+            var packet = new PackageDataEvent(new byte[200]);
+            pm.PackDataHdl(null, packet);
+            var write = pm.cmdData.cmdWriteMultPara;
+            write.ParaCnt = 32;
+            write.paraInd = Enumerable.Repeat((ushort)0x1001, 32).ToList();
+            write.para = Enumerable.Repeat(1, 32).ToList();
+            pm.cmdData.Add(write);
+            pm.PackDataHdl(null, packet);
+            Assert.Equal(5, packet.RealLen);
+            pm.PackDataHdl(null, packet);
+            Assert.Equal(CommandManual.id_readStatus, packet.Package[3]);
+        }
+
+        [Fact]
         public void Login_sends_the_password_and_takes_the_level()
         {
             using var drive = new FakeDrive();

@@ -98,16 +98,17 @@ namespace GaldeVik.Protocol
             ProtocolCmd cmd = cmdData.GetNext();
             while (cmd != null)
             {
-                // The check is made before each command is written and does not use that command's
-                // size; it only compares the index with buffer length minus 5.
-                if (curInd > packDataEvent.Package.Length - PackHeadTailLen)
+                // Each command serializes itself; its bytes are copied straight into the shared
+                // send buffer.
+                byte[] data = cmd.Convert2Bytes();
+                // The check is made before each command is written; it compares the index with
+                // buffer length minus 5 and makes sure the command and the CRC still fit.
+                if (curInd > packDataEvent.Package.Length - PackHeadTailLen
+                    || curInd + data.Length + 2 > packDataEvent.Package.Length)
                 {
 
                     break;
                 }
-                // Each command serializes itself; its bytes are copied straight into the shared
-                // send buffer.
-                byte[] data = cmd.Convert2Bytes();
                 Array.Copy(data, 0, packDataEvent.Package, curInd, data.Length);
                 curInd += data.Length;
 
@@ -504,6 +505,7 @@ namespace GaldeVik.Protocol
             lock (this)
             {
                 CommandsRequired.Clear();
+                curIndex = 0;
             }
         }
 
@@ -511,9 +513,9 @@ namespace GaldeVik.Protocol
         {
             // Duplicate check by reference: adding cmdReadStatus twice in one cycle yields one
             // entry.
-            if (!CommandsRequired.Contains(oneCmd))
+            lock (this)
             {
-                lock (this)
+                if (!CommandsRequired.Contains(oneCmd))
                 {
                     CommandsRequired.Add(oneCmd);
                 }
