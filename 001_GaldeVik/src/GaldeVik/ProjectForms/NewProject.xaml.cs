@@ -92,8 +92,10 @@ namespace GaldeVik.ProjectForms
                         byte[] imageBytes = Convert.FromBase64String(item.LogoImageBase64);
                         using (MemoryStream ms = new MemoryStream(imageBytes))
                         {
-                            System.Drawing.Image image = System.Drawing.Image.FromStream(ms);
-                            this.Icon = ImageTool.ConvertImageToBitmapImage(image);
+                            using (System.Drawing.Image image = System.Drawing.Image.FromStream(ms))
+                            {
+                                this.Icon = ImageTool.ConvertImageToBitmapImage(image);
+                            }
                         }
                     }
                 }
