@@ -172,10 +172,6 @@ namespace GaldeVik.Protocol.ParaCtrl
         {
             // Values are copied only when both lists have the same length; a null list or a length
             // mismatch copies nothing and returns false.
-            if (exportParaList == null || exportParaList.Count != internParaList.Count)
-            {
-                return false;
-            }
             if (exportParaList != null && exportParaList.Count == internParaList.Count)
             {
                 for (int i = 0; i < exportParaList.Count; i++)
@@ -193,6 +189,8 @@ namespace GaldeVik.Protocol.ParaCtrl
                 }
 
             }
+            else
+                return false;
             return true;
         }
         /// <summary>
