@@ -1371,9 +1371,9 @@ namespace GaldeVik.Protocol.ParaCtrl
             }
             else
             {
-                // The product is cast, which drops any fraction: "1.5" with one decimal place
-                // gives 15.
-                ret = (int)(Convert.ToDouble(pDef.ParaValue) * Math.Pow(10, pDef.DotDividedBits));
+                // The product is rounded before the cast: "1.5" with one decimal place gives 15,
+                // and "1.13" with two gives 113, although the product is 112.99999999999999.
+                ret = (int)Math.Round(Convert.ToDouble(pDef.ParaValue) * Math.Pow(10, pDef.DotDividedBits));
             }
             
             return ret;
