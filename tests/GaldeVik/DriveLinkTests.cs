@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using GaldeVik.Communication;
 using GaldeVik.GeneralService;
@@ -251,6 +252,38 @@ namespace GaldeVik.Tests
             Assert.True(link.Closed.Wait(3000));
             Assert.Equal(CommStat.NotConnect, link.Comm.CommStatus);
             Assert.Equal(ErrorComm.ERR_INS, link.Comm.ErrorComm);
+        }
+
+        [DllImport("libc")] static extern int posix_openpt(int flags);
+        [DllImport("libc")] static extern int grantpt(int fd);
+        [DllImport("libc")] static extern int unlockpt(int fd);
+        [DllImport("libc")] static extern IntPtr ptsname(int fd);
+        [DllImport("libc")] static extern IntPtr write(int fd, byte[] buf, IntPtr count);
+        [DllImport("libc")] static extern int close(int fd);
+
+        [Fact]
+        public void A_serial_reply_longer_than_the_receive_buffer_is_read_whole()
+        {
+            // A pseudo-terminal stands in for the serial cable; its master end plays the drive.
+            int master = posix_openpt(0x102);
+            Assert.True(master >= 0 && grantpt(master) == 0 && unlockpt(master) == 0);
+            var port = new COMCommHandler(new COMConnData(Marshal.PtrToStringAnsi(ptsname(master)), 115200, 1));
+            int realLen = 0;
+            port.UnpackData += (s, e) => realLen = ((PackageDataEvent)e).RealLen;
+            try
+            {
+                Assert.True(port.OpenCommPort());
+                byte[] reply = new byte[4000];
+                BitConverter.GetBytes((ushort)reply.Length).CopyTo(reply, 1);
+                Assert.Equal(reply.Length, (int)write(master, reply, (IntPtr)reply.Length));
+                Assert.True(port.ReceiveMessage());
+                Assert.Equal(4000, realLen);
+            }
+            finally
+            {
+                port.CloseCommPort();
+                close(master);
+            }
         }
     }
 }

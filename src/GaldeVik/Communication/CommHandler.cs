@@ -300,7 +300,9 @@ namespace GaldeVik.Communication
                 }
                 else
                 {
-                    serialPort.Read(rcvBuff, 0, received);
+                    // A reply that is already longer than the buffer is read in part here; the
+                    // rest is read below, once the buffer has grown.
+                    received = serialPort.Read(rcvBuff, 0, Math.Min(received, rcvBuff.Length));
                     // Declared packet length from bytes 1 and 2, used as the target for the rest
                     // of the read.
                     UInt16 len = BitConverter.ToUInt16(rcvBuff, 1);
@@ -315,9 +317,9 @@ namespace GaldeVik.Communication
                     // a row end the wait.
                     while (len > received && errcnt < 10)
                     {
-                        // Doubles the buffer when the count has outgrown it and wraps it in a new
+                        // Doubles the buffer until the declared length fits and wraps it in a new
                         // PackageDataEvent, since the old event still points at the old array.
-                        if (received > rcvBuff.Length)
+                        while (len > rcvBuff.Length)
                         {
                             byte[] pRcvBuf = new byte[rcvBuff.Length * 2];
                             System.Array.Copy(rcvBuff, pRcvBuf, rcvBuff.Length);
