@@ -380,9 +380,9 @@ namespace GaldeVik.MenuTabControl
                 ResetErrBtn.IsEnabled = true;
                 Jog_Vel.IsEnabled = true;
                 Jog_Acc.IsEnabled = true;
-                // nowlimitSet shows the drive's target position. The limit buttons, the limit
-                // colouring and the positioning distance all treat it as the current position.
-                nowlimitSet.Text = shStat.TargetPos.ToString();
+                // nowlimitSet shows the drive's actual position, which the limit buttons, the
+                // limit colouring and the positioning distance use as the current position.
+                nowlimitSet.Text = shStat.ActPos.ToString();
                 // These cached values feed the start guards in startFor_Click and startBack_Click,
                 // and the mode-3 finish test below.
                 ModeOperation = shStat.ModeOfOperation;
@@ -737,19 +737,24 @@ namespace GaldeVik.MenuTabControl
             double tryParseCircleStateDoublePoint;
             int tryParseParaVelInt, tryParseParaAccInt, tryParseParaDecInt, tryParseParaPositiveInt, tryParseParaNegativeInt;
 
-            bool
-            checkPositiveIsBigerNegativeInt = int.Parse(_limitSet.Text) < int.Parse(pluslimitSet.Text);
+            // The limit boxes are parsed here only when they hold integers; otherwise the limit
+            // step below shows its message.
+            if (int.TryParse(_limitSet.Text, out _) && int.TryParse(pluslimitSet.Text, out _) && int.TryParse(nowlimitSet.Text, out _))
+            {
+                bool
+                checkPositiveIsBigerNegativeInt = int.Parse(_limitSet.Text) < int.Parse(pluslimitSet.Text);
 
-            bool checkRangeOver500 = false;
-            int encAbility = paraCtrl.paraSingleCtrl.GetEncNum();
-            int rangeOver = int.Parse(pluslimitSet.Text) - int.Parse(_limitSet.Text);
-            int nowState = int.Parse(nowlimitSet.Text);
-            // 2^encAbility counts per revolution; for example, encAbility 17 gives 131072.
-            double encNum = (int)1 << encAbility;
-            checkRangeOver500 = rangeOver > 0.05 * encNum;
+                bool checkRangeOver500 = false;
+                int encAbility = paraCtrl.paraSingleCtrl.GetEncNum();
+                int rangeOver = int.Parse(pluslimitSet.Text) - int.Parse(_limitSet.Text);
+                int nowState = int.Parse(nowlimitSet.Text);
+                // 2^encAbility counts per revolution; for example, encAbility 17 gives 131072.
+                double encNum = (int)1 << encAbility;
+                checkRangeOver500 = rangeOver > 0.05 * encNum;
 
-            double distanceToPlus = Math.Abs(nowState - int.Parse(pluslimitSet.Text));
-            double distanceToNeg = Math.Abs(nowState - int.Parse(_limitSet.Text));
+                double distanceToPlus = Math.Abs(nowState - int.Parse(pluslimitSet.Text));
+                double distanceToNeg = Math.Abs(nowState - int.Parse(_limitSet.Text));
+            }
 
 
             // TryParse runs before each Convert call, so a non-number reaches the message branch
@@ -888,7 +893,7 @@ namespace GaldeVik.MenuTabControl
             // positioning may not start while the drive reports mode 3 with a non-zero set speed.
             // After that, Single (index 0) runs one move of circle revolutions, and Repeat runs
             // until it is stopped.
-            if (!(Convert.ToInt32(_limitSet.Text) < Convert.ToInt32(pluslimitSet.Text)))
+            if (int.TryParse(_limitSet.Text, out int lowerLimit) && int.TryParse(pluslimitSet.Text, out int upperLimit) && !(lowerLimit < upperLimit))
             {
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.PosNotOverNegative, EDialogTheme.INFO, ResourceString.OKButtonText, "");
             }
@@ -1005,7 +1010,7 @@ namespace GaldeVik.MenuTabControl
             // Mirror of startFor_Click for reverse: N_ACTION_START is set and P_ACTION_START
             // cleared. The target is the current position minus the distance, and it is checked
             // against the lower limit.
-            if (!(Convert.ToInt32(_limitSet.Text) < Convert.ToInt32(pluslimitSet.Text)))
+            if (int.TryParse(_limitSet.Text, out int lowerLimit) && int.TryParse(pluslimitSet.Text, out int upperLimit) && !(lowerLimit < upperLimit))
             {
                 ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.PosNotOverNegative, EDialogTheme.INFO, ResourceString.OKButtonText, "");
             }
