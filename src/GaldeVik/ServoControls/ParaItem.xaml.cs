@@ -259,12 +259,12 @@ namespace GaldeVik.ServoControls
                     continuousLostFocus = false;
                     return;
                 }
-                // Out-of-range values are clamped for display but not stored. With MIN 0 and MAX
-                // 100, typing "150" puts "100" in the box and reports the maximum. ParaValue keeps
-                // its old value until the next accepted entry.
+                // Out-of-range values are clamped, and the bound is stored. With MIN 0 and MAX
+                // 100, typing "150" puts "100" in the box and in ParaValue and reports the maximum.
                 if (dule > curPara.MAX)
                 {
                     tbValue.Text = curPara.MAX.ToString();
+                    curPara.ParaValue = tbValue.Text;
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMaximum + tbValue.Text, EDialogTheme.INFO, ResourceString.OKButtonText);
                     this.Focus();
                     tbValue.SelectionStart = 0;
@@ -272,6 +272,7 @@ namespace GaldeVik.ServoControls
                 else if (dule < curPara.MIN)
                 {
                     tbValue.Text = curPara.MIN.ToString();
+                    curPara.ParaValue = tbValue.Text;
                     ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMinimum + tbValue.Text, EDialogTheme.INFO, ResourceString.OKButtonText);
                     this.Focus();
                     tbValue.SelectionStart = 0;
