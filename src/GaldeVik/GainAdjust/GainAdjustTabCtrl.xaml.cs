@@ -1104,15 +1104,15 @@ namespace GaldeVik.GainAdjust
                 try
                 {
                     // Example: '6000' exceeds 5000 and '-3' is below 0; both show the limit and
-                    // restore the last value recorded by adjust_MouseMove. Text that is not a
-                    // number throws into the catch below.
-                    if (Convert.ToDouble(adjust.Text) > 5000)
+                    // restore the last value recorded by adjust_MouseMove. Text that is not an
+                    // integer, such as '12.5', throws into the catch below.
+                    if (Convert.ToInt32(adjust.Text) > 5000)
                     {
                         ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMaximum + "5000", EDialogTheme.INFO, ResourceString.OKButtonText, "", false, false);
                         adjust.Text = originalText3;
                         return;
                     }
-                    if (Convert.ToDouble(adjust.Text) < 0)
+                    if (Convert.ToInt32(adjust.Text) < 0)
                     {
                         ModalDialogHandler.Instance.ShowModalWindow(ResourceString.Information, ResourceString.ErrorMinimum + "0", EDialogTheme.INFO, ResourceString.OKButtonText, "", false, false);
                         adjust.Text = originalText3;
