@@ -71,9 +71,9 @@ namespace GaldeVik.QuickSettingGuide
         public void ParaLink()
         {
             paraStiff_ = App.ProtocolUpLayerMan1.paraCtrl.ParaStiff;
-            oldValue = paraStiff_.GetParaIntValue();
             if (paraStiff_ != null)
             {
+                oldValue = paraStiff_.GetParaIntValue();
                 paraStiff.ParaLink(paraStiff_);
                 paraStiff.ToolTip = paraStiff_.MIN.ToString() + " - " + paraStiff_.MAX.ToString();
                 paraStiff.DeleteTextBoxEvent();
@@ -354,9 +354,9 @@ namespace GaldeVik.QuickSettingGuide
         private void RefreshTextBoxes()
         {
             paraStiff_ = App.ProtocolUpLayerMan1.paraCtrl.ParaStiff;
-            oldValue = paraStiff_.GetParaIntValue();
             if (paraStiff_ != null)
             {
+                oldValue = paraStiff_.GetParaIntValue();
                 paraStiff.ParaLink(paraStiff_);
                 paraStiff.ToolTip = paraStiff_.MIN.ToString() + " - " + paraStiff_.MAX.ToString();
                 paraStiff.DeleteTextBoxEvent();
