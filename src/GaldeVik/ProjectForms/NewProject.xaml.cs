@@ -379,6 +379,7 @@ namespace GaldeVik.ProjectForms
         {          
              // Short-circuit evaluation means CreateNewProject runs only after HasFinished passes.
              // Setting DialogResult to true before Close makes Window_Closing skip its cleanup.
+             // A failed Finish removes the folders it made, so a retry can make them again.
              if (curPage.HasFinished()&& CreateNewProject())
              {
                 DialogResult = true;                
@@ -386,6 +387,8 @@ namespace GaldeVik.ProjectForms
             }
             else
             {
+                DeleteFile(prjCfg.GetPrjPath());
+                hasCreateNewDir = false;
             }            
         }
         
