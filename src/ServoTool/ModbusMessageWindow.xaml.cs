@@ -66,7 +66,8 @@ namespace ServoTool
                 // Zero marks an invalid slave address because valid ones run 1 to 247.
                 // ParseSlaveId has already set the status text.
                 if (slaveId == 0) return;
-                ushort startAddr = ParseStartAddr();
+                // Null is the failure value of ParseStartAddr, because 0 is a valid address.
+                if (!(ParseStartAddr() is ushort startAddr)) return;
 
                 // Clear the stored frame first so that a failed parse leaves nothing for Send to
                 // transmit.
@@ -88,7 +89,7 @@ namespace ServoTool
                     }
                     case 1: // 0x06 写单寄存器
                     {
-                        ushort value = ParseRegisterValue();
+                        if (!(ParseRegisterValue() is ushort value)) return;
                         frame = BuildWriteSingleRegisterFrame(slaveId, startAddr, value);
                         break;
                     }
@@ -574,7 +575,7 @@ namespace ServoTool
             }
         }
 
-        private ushort ParseStartAddr()
+        private ushort? ParseStartAddr()
         {
             try
             {
@@ -583,14 +584,14 @@ namespace ServoTool
                 if (!ushort.TryParse(StartAddrTextBox.Text, out ushort addr))
                 {
                     StatusText.Text = "起始地址无效";
-                    return 0;
+                    return null;
                 }
                 return addr;
             }
             catch
             {
                 StatusText.Text = "起始地址格式无效";
-                return 0;
+                return null;
             }
         }
 
@@ -605,12 +606,13 @@ namespace ServoTool
             return qty;
         }
 
-        private ushort ParseRegisterValue()
+        private ushort? ParseRegisterValue()
         {
+            // Null marks failure, because 0 is a value that can be written.
             if (!ushort.TryParse(ParamTextBox.Text, out ushort val))
             {
                 StatusText.Text = "寄存器值无效";
-                return 0;
+                return null;
             }
             return val;
         }
